@@ -1213,10 +1213,9 @@ public class gameEngine : MonoBehaviour {
 			}
 			return;
 		}
-		// Health reaching 0 ends the level and opens the options panel. SubHealth only subtracts
-		// while health is positive, so damage that goes past 0 lands below 0 and this exact-zero
-		// test never fires.
-		if(HealthCurrent == 0) {
+		// Health reaching 0 ends the level and opens the options panel. SubHealth subtracts the
+		// whole damage while health is positive, so health may step below 0; that ends it too.
+		if(HealthCurrent <= 0) {
 			isEndLevel = true;
 			RemoveAllElementsOnMap();
 			ButtonClick_OPTIONS();
