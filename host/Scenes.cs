@@ -14,6 +14,8 @@ public static class Scenes
 		tk2dAnimatedSprite.ClipLengths["BLACK_EXPLOSION"] = 0.5f;
 		tk2dAnimatedSprite.Loops.Add("btn_options_anim");
 		tk2dAnimatedSprite.Loops.Add("btn_wave_anim");
+		tk2dAnimatedSprite.Loops.Add("unit1");
+		tk2dAnimatedSprite.Loops.Add("unit2");
 		Runtime.RegisterScene("MenuScene", BuildMenu);
 		Runtime.RegisterScene("LevelScene", BuildLevelList);
 		Runtime.RegisterScene("LoadScene", BuildLevel);

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 ///   cash <StartCash>   health <Health>   time <gameGlobalTimeMax>   mount <mountNumberPrefab>
 ///   waves <countWaves>   paths <CountPathLevel, path 0 being the air path>
 ///   towers <six values in button order; -1 locks that button>
-///   route <path> x y x y ...   map points; four lines a path, routes 0 to 3 in order.
+///   route <path> x y x y ...   corners in map points; four lines a path, routes 0 to 3 in order.
 ///   wave <wave from 1> <path> type interval count type interval count ...
 /// A path's wave lines come in wave order and make its arrayWaves list, each line followed by a 0
 /// entry that ends the path's share of that wave. Interval is in fixed frames after the previous
@@ -20,6 +20,7 @@ public class LevelData : MonoBehaviour
 {
 	const int MAX_ALTERNATIVE_PATH = 4;
 	const int MAX_UNIT_TYPE = 24;
+	const float STEP_POINTS = 16f;
 
 	public struct UNIT_ENEMY_DATA {
 		public float Health;
@@ -121,11 +122,20 @@ public class LevelData : MonoBehaviour
 					wavesOfPath = new int[countWaves, CountPathLevel];
 					break;
 				case "route":
-					PathPoints pathPoints = new PathPoints();
-					pathPoints.PointsPath = new Vector2[(v.Length - 1) / 2];
-					for(int i = 0; i < pathPoints.PointsPath.Length; i++) {
-						pathPoints.PointsPath[i] = new Vector2(v[i * 2 + 1], v[i * 2 + 2]);
+					// The file gives the corners; the route gets a point every STEP_POINTS map points
+					// between them, as units walk it point by point and drawPathUnits marks every tenth.
+					List<Vector2> points = new List<Vector2>();
+					for(int i = 1; i + 3 < v.Length; i += 2) {
+						Vector2 a = new Vector2(v[i], v[i + 1]);
+						Vector2 b = new Vector2(v[i + 2], v[i + 3]);
+						int steps = Mathf.Max(1, (int)(Vector2.Distance(a, b) / STEP_POINTS));
+						for(int k = 0; k < steps; k++) {
+							points.Add(Vector2.Lerp(a, b, (float)k / steps));
+						}
 					}
+					points.Add(new Vector2(v[v.Length - 2], v[v.Length - 1]));
+					PathPoints pathPoints = new PathPoints();
+					pathPoints.PointsPath = points.ToArray();
 					PathMap[v[0], routes[v[0]]++] = pathPoints;
 					break;
 				case "wave":
