@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Cloud.Analytics
 {
-	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+	public enum AnalyticsResult { Ok, NotInitialized }
 
 	public static class UnityAnalytics
 	{

@@ -34,10 +34,8 @@ namespace UnityEngine
 				tmax = Mathf.Min(tmax, Mathf.Max(t1, t2));
 			}
 			if (tmin > tmax || tmin < 0f || tmin > maxDistance) return false;
-			hit.collider = this;
 			hit.transform = t;
 			hit.distance = tmin;
-			hit.point = ray.GetPoint(tmin);
 			return true;
 		}
 	}
@@ -45,8 +43,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Transform transform;
-		public Collider collider;
-		public Vector3 point;
 		public float distance;
 	}
 

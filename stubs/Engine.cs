@@ -109,7 +109,6 @@ namespace UnityEngine {
 		public bool isStatic;
 		public Transform transform { get; internal set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 		internal GameObject(string name, bool bare) {
 			this.name = name;
@@ -147,10 +146,6 @@ namespace UnityEngine {
 		public T GetComponent<T>() {
 			foreach (Component c in comps) if (c is T t && !c.destroyed) return t;
 			return default(T);
-		}
-		public Component GetComponent(Type type) {
-			foreach (Component c in comps) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-			return null;
 		}
 		public Component GetComponent(string type) {
 			foreach (Component c in comps)
@@ -197,13 +192,10 @@ namespace UnityEngine {
 	public class Component : Object {
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		internal virtual void Cloned() { }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-		public Component GetComponent(string type) { return gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
@@ -229,7 +221,6 @@ namespace UnityEngine {
 		Messages msgs;
 		internal Messages M { get { return msgs ?? (msgs = Messages.For(GetType())); } }
 		public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine); }
-		public void StopAllCoroutines() { Runtime.StopCoroutines(this); }
 	}
 
 	public class YieldInstruction { }
@@ -279,7 +270,6 @@ namespace UnityEngine {
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value.x, value.y, value.z); } }
 		public Vector3 lossyScale { get { return _parent == null ? localScale : Mul(_parent.lossyScale, localScale); } }
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public void Translate(Vector3 translation) { position = position + rotation * translation; }
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }

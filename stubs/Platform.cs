@@ -19,12 +19,11 @@ namespace UnityEngine {
 	}
 
 	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved }
 	public struct Touch {
 		public TouchPhase phase;
-		public Vector2 position, deltaPosition;
+		public Vector2 deltaPosition;
 		public float deltaTime;
-		public int fingerId;
 	}
 
 	public static class Input {
@@ -88,7 +87,6 @@ namespace UnityEngine {
 		static T Get<T>(string key, T defaultValue) { object v; return Store.TryGetValue(key, out v) && v is T t ? t : defaultValue; }
 		public static int GetInt(string key) { return Get(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
 		public static string GetString(string key) { return Get(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
@@ -97,7 +95,6 @@ namespace UnityEngine {
 		public static void SetString(string key, string value) { Store[key] = value; }
 		public static bool HasKey(string key) { return Store.ContainsKey(key); }
 		public static void DeleteKey(string key) { Store.Remove(key); }
-		public static void DeleteAll() { Store.Clear(); }
 	}
 
 	public class AudioClip : Object {
@@ -126,7 +123,7 @@ namespace UnityEngine {
 		public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) Runtime.Sounds.Add(clip.name); }
 	}
 
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class Application {
 		public static int targetFrameRate = -1;
@@ -145,8 +142,6 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine(message); }
-		public static void LogError(object message) { Console.Error.WriteLine(message); }
 		public static void Break() { }
 	}
 
@@ -164,7 +159,6 @@ namespace UnityEngine {
 		readonly Dictionary<string, Color> colors;
 		public Material() { colors = new Dictionary<string, Color>(); }
 		public Material(Material source) { name = source.name; colors = new Dictionary<string, Color>(source.colors); }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetColor(string name, Color color) { colors[name] = color; }
 		public Color GetColor(string name) { Color c; return colors.TryGetValue(name, out c) ? c : Color.white; }
 	}
@@ -181,8 +175,8 @@ namespace UnityEngine {
 		public float minEnergy, maxEnergy;
 	}
 
-	public class Texture : Object { public int width, height; }
-	public class Texture2D : Texture { public Texture2D(int width, int height) { this.width = width; this.height = height; } }
+	public class Texture : Object { }
+	public class Texture2D : Texture { public Texture2D(int width, int height) { } }
 
 	public static class GUI {
 		public static Color color = Color.white;
@@ -193,7 +187,7 @@ namespace UnityEngine {
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute { public Type m_Type0; public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; } }
+	public sealed class RequireComponent : Attribute { public RequireComponent(Type requiredComponent) { } }
 
 	public class TextAsset : Object {
 		public string text { get; internal set; }
@@ -208,6 +202,5 @@ namespace UnityEngine {
 			}
 			return null;
 		}
-		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 	}
 }

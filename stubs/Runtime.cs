@@ -182,7 +182,6 @@ namespace UnityEngine {
 			if (!c.done) coroutines.Add(c);
 			return c;
 		}
-		internal static void StopCoroutines(MonoBehaviour b) { foreach (Coroutine c in coroutines) if (c.owner == b) c.done = true; }
 
 		static void Step(Coroutine c) {
 			c.frame = frame;
