@@ -22,14 +22,6 @@ public class Tower : MonoBehaviour {
 	const int TYPE_SEARCH_TARGET_DISTANCE = 1;
 	const int TYPE_SEARCH_TARGET_STRONG = 2;
 	const int TYPE_SEARCH_TARGET_WEAK = 3;
-	const float Z_LAYER_MAP = 0;
-	const float Z_LAYER_UNIT = -1.0f;
-	const float Z_LAYER_SPARKS = -2.0f;
-	const float Z_LAYER_TOWER_MOUNT = -2.0f;
-	const float Z_LAYER_TOWER_FLAMETHROWER = -3.0f;
-	const float Z_LAYER_TOWER = -4.0f;
-	const float Z_LAYER_UNIT_AIR = -7.0f;
-	const float Z_LAYER_EXPLOSION = -8.0f;
 	const int TOWER_TYPE_BASE = 100;
 	const int TOWER_MACHINE_GUN = TOWER_TYPE_BASE + 1;
 	const int TOWER_ROCKET_LAUNCHER = TOWER_TYPE_BASE + 2;
