@@ -259,6 +259,7 @@ public class Tower : MonoBehaviour {
 			isShowRadius = false;
 			if(gEngine.selectedTower == this) {
 				gEngine.selectedTower = null;
+				gEngine.rightPanelHide();
 			}
 		}
 		if(isUpgrade != UPGRADE_STATUS_PROCESS) {

@@ -251,10 +251,19 @@ public class TowerTests {
 		play.Tap(230, 420);
 		Assert.Contains("labelActivate: HELLFIRE 0%", play.Do("show"));
 		Assert.False(Play.Get<tk2dButton>("Button_Activate").enabled);
+		// A tower built while the panel is open closes it; each tower's tap opens its own.
+		play.Build(1, 370, 360);
+		play.Do("frames 3");
+		Assert.False(play.Shown("Button_Sale"));
+		play.Tap(370, 360);
+		Assert.Contains("labelTowerName: Rocket launcher", play.Do("show"));
+		play.Tap(600, 300);
+		play.Tap(230, 420);
+		Assert.Contains("labelTowerName: Machine gun", play.Do("show"));
 		// Sold for 70% of what it cost: (20 + 20) x 0.7.
 		play.Do("press Button_Sale", "frames 1");
-		Assert.Equal(338, Play.Money);
-		Assert.Empty(Lv.Towers);
+		Assert.Equal(288, Play.Money);
+		Assert.Single(Lv.Towers);
 		Assert.False(play.Shown("Button_Sale"));
 	}
 
