@@ -32,18 +32,17 @@ public class AudioManager : MonoBehaviour {
 		
 		// Set the volume/pitch
 		audioSource.volume = volume;
-		// The lifetime below uses clip.length and ignores pitch, so a pitch below 1 is cut off
-		// before the end and a pitch above 1 leaves the object alive after the sound stops.
+		// The lifetime below divides clip.length by the pitch, the speed the clip plays at.
 		audioSource.pitch = pitch;
 		
 		//play the sound
 		audioSource.Play();
 		
 		//kill the sound after playing
-		Destroy (audioPlayer, clip.length);
+		Destroy (audioPlayer, clip.length / Mathf.Abs(pitch));
 		
-		// The returned source is destroyed with its object after clip.length seconds, so callers
-		// must not keep using it past that time.
+		// The returned source is destroyed with its object when the clip ends, so callers must not
+		// keep using it past that time.
 		return audioSource;
 	}
 
@@ -80,7 +79,7 @@ public class AudioManager : MonoBehaviour {
 		audioSource.Play();
 		
 		//kill the sound after playing
-		Destroy (audioPlayer, clip.length);
+		Destroy (audioPlayer, clip.length / Mathf.Abs(pitch));
 		
 		// Valid only until the timed Destroy above runs.
 		return audioSource;

@@ -145,7 +145,7 @@ public class Explosion : MonoBehaviour
 				
 						// Picks a random blood prefab; bloodPrefab must hold at least one entry or
 						// Random.Range(0, 0) gives index 0 and the lookup throws.
-						GameObject newBlood =  (GameObject)Instantiate(bloodPrefab[Random.Range(0, bloodPrefab.Length)], new Vector3(position.x / scalePoints, position.y / scalePoints, Z_LAYER_EXPLOSION), Quaternion.identity);
+						GameObject newBlood =  (GameObject)Instantiate(bloodPrefab[Random.Range(0, bloodPrefab.Length)], new Vector3(position.x / scalePoints, position.y / scalePoints, Z_LAYER_BLOOD), Quaternion.identity);
 						newBlood.transform.parent = transform;
 					break;
 				}

@@ -20,8 +20,8 @@ public class FramesPerSecond : MonoBehaviour
 	{
 		timeleft -= Time.deltaTime;
 		// Sums instantaneous FPS per frame, scaled by timeScale so a paused or sped game changes
-		// the reading; a zero deltaTime would divide by zero.
-		accum += Time.timeScale/Time.deltaTime;
+		// the reading; a frame with zero deltaTime counts as 0.
+		accum += Time.deltaTime > 0 ? Time.timeScale/Time.deltaTime : 0;
 		++frames;
  
 		// Interval ended - update GUI text and start new interval

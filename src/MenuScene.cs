@@ -447,6 +447,7 @@ public class MenuScene : MonoBehaviour {
 
     private void ButtonClick_Cloud_Back()
     {
+        if (StatusButton != DEFAULT_STATUS) return;
         Velosity = MaxVelosity;
         StatusButton = BACK_CLOUD_BUTTON;
         currStatusButton = BACK_CLOUD_BUTTON;
@@ -461,6 +462,7 @@ public class MenuScene : MonoBehaviour {
 
     private void ButtonClick_Back()
     {
+        if (StatusButton != DEFAULT_STATUS) return;
         Velosity = MaxVelosity;
         StatusButton = BACK_BUTTON;
         currStatusButton = BACK_BUTTON;

@@ -6,7 +6,7 @@ public class MoveCamera : MonoBehaviour {
 	/// Each step moves by this amount along the unit drag direction, so speed does not depend on
 	/// how far the pointer moved.
 	/// </summary>
-	private	float Velosity = 0.000005f;
+	private	float Velosity = 0.5f;
 	
 	private const float x_left =  15.61681f;
 	private const float y_up  =  39.65347f;
@@ -67,8 +67,8 @@ public class MoveCamera : MonoBehaviour {
 				} else {
 					moveX = moveY = 0;
 				}
-				// z is forced to 0 on every move.
-				myTransform.position = new Vector3(transform.position.x + moveX, transform.position.y + moveY, 0);
+				// z is kept, so only x and y follow the drag.
+				myTransform.position = new Vector3(transform.position.x + moveX, transform.position.y + moveY, transform.position.z);
 			} else {
 				firstTap = false;
 			}
@@ -82,7 +82,7 @@ public class MoveCamera : MonoBehaviour {
 			firstTap = false;
 		}
 			
-		if (Input.GetMouseButtonUp(0))
+		if (!Input.GetMouseButton(0))
 		{
 			firstTap = true;
 		}

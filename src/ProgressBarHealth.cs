@@ -50,7 +50,9 @@ public class ProgressBarHealth : MonoBehaviour {
             }
 
             // Reset every frame so the bar stays upright when its parent rotates.
-            sprite.transform.rotation = Quaternion.identity;
+            if (sprite != null) {
+                sprite.transform.rotation = Quaternion.identity;
+            }
         }
 	}
 }

@@ -606,7 +606,7 @@ public class gameEngine : MonoBehaviour {
 
 		//show FPS
 		timeleft = timeleft - Time.deltaTime;
-		accum = accum + Time.timeScale/Time.deltaTime;
+		accum = accum + (Time.deltaTime > 0 ? Time.timeScale/Time.deltaTime : 0);
 		++frames;
 		// FPS is averaged over each updateInterval of 0.5 seconds and scaled by timeScale.
 		if(timeleft <= 0.0d) {
@@ -2368,8 +2368,10 @@ public class gameEngine : MonoBehaviour {
 	/// <summary>
 	/// Restores a saved level. It pauses play and holds the spawn loop busy while it rebuilds units
 	/// and towers. At the end it clears both flags and calls ButtonClick_PAUSE, which flips isPause
-	/// back to true, so a restored game always resumes paused. It always returns true, even when
-	/// the player data was missing or rejected and the level was restarted instead.
+	/// back to true, so a restored game always resumes paused. A missing or rejected player record
+	/// restarts the level instead and returns at once, loading no saved unit or tower. It returns
+	/// true then too: the restart has already taken the new level's starting deductions, which the
+	/// caller takes again on false.
 	/// </summary>
 	bool LoadGameState() {
 		isPause = true;
@@ -2377,14 +2379,14 @@ public class gameEngine : MonoBehaviour {
 
 		string strKeyPrefix = dataManager.GenerateKeySave();
 		string strPlayerData = PlayerPrefs.GetString (strKeyPrefix + STR_PLAYER_DATA, string.Empty);
-		// An empty or rejected player record restarts the level but does not return. Saved units
-		// and towers are still read below and added to the fresh level.
 		if(strPlayerData.Length == 0) {
 			ButtonClick_RestartLevel ();
+			return true;
 		}
 
 		if(PlayerDataFromString(strPlayerData) == false) {
 			ButtonClick_RestartLevel ();
+			return true;
 		}
 		int prevCount = PlayerPrefs.GetInt (strKeyPrefix + STR_UNIT_ENEMY_COUNT, -1);
 		if(prevCount != -1) {

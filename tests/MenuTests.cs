@@ -59,6 +59,11 @@ public class MenuTests {
 		play.Do("key Escape", "frames 120");
 		Assert.True(Shown(play, "Start_Button"));
 		Assert.False(Runtime.QuitRequested);
+		// Escape during the slide-in leaves it to finish.
+		play.Do("press Options_Button", "frames 40", "key Escape", "frames 300");
+		Assert.Equal(0f, Y("OptionsMenu"), 1);
+		play.Do("key Escape", "frames 120");
+		Assert.True(Shown(play, "Start_Button"));
 		play.Do("key Escape");
 		Assert.True(Runtime.QuitRequested);
 		Assert.True(File.Exists(Path.Combine(play.Folder, "PlayerPrefs.txt")));

@@ -29,10 +29,17 @@ public class PartsTests {
 		Assert.Null(b.transform.parent);
 		Assert.Equal(new Vector3(3, 4, -1), b.transform.position);
 		Assert.Equal(0.5f, b.volume);
+		AudioClip slow = AudioClip.Create("slow", 22050, 1, 44100, false);
+		audio.Play(slow, emitter, 1, 0.5f);
+		audio.Play(slow, Vector3.zero, 1, 0.5f);
 		play.Do("frames 25");
 		Assert.NotNull(Play.Find("Audio: beep"));
 		play.Do("frames 7");
 		Assert.Null(Play.Find("Audio: beep"));
+		// At half pitch a clip lasts twice as long.
+		Assert.Equal(2, Runtime.Objects.Count(g => g.name == "Audio: slow"));
+		play.Do("frames 30");
+		Assert.Null(Play.Find("Audio: slow"));
 	}
 
 	[Fact]
@@ -96,8 +103,9 @@ public class PartsTests {
 		Assert.Equal(1024f / 768f, panel.scalePr);
 
 		Transform map = Play.Find("Map").transform;
+		Vector3 was = map.position;
 		play.Do("down 600 300", "move 620 300", "move 640 300", "move 660 300", "move 680 300", "move 700 300", "move 720 300", "up");
-		Assert.True(map.position.x > 32f);
-		Assert.Equal(24f, map.position.y, 4);
+		Assert.True(map.position.x > was.x + 0.1f);
+		Assert.Equal(was.y, map.position.y, 4);
 	}
 }

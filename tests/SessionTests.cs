@@ -87,6 +87,12 @@ public class SessionTests {
 		Assert.Contains("button Sprite enabled tower1 at 230 420", play.Do("show"));
 		Assert.Equal("btn_pause_i", Play.Sprite("Button_Pause"));
 		Assert.Contains("Analytics LoadGameState {currentlevel=1", play.Printed.ToString());
+		// A rejected player record restarts the level and loads none of the saved game.
+		PlayerPrefs.SetString("L1_D0_PD_1", "3|x|y");
+		play.Do("press Button_Options");
+		ExitAndContinue(play);
+		Assert.Equal(350, Play.Money);
+		Assert.Empty(GameObject.FindGameObjectsWithTag("Tower"));
 	}
 
 	[Fact]

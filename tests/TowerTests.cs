@@ -107,7 +107,7 @@ public class TowerTests {
 		Vector2 at = target.centerFloat / 32;
 		SpriteEffect[] here = Effects.Where(e => ((Vector2)e.transform.position - at).magnitude < 0.01f).ToArray();
 		Assert.Contains(here, e => e.isAnimate && e.animateName == "BLOOD_EXPLOSION");
-		Assert.Contains(here, e => e.GetComponent<tk2dSprite>().CurrentSpriteName.StartsWith("blood"));
+		Assert.Contains(here, e => e.GetComponent<tk2dSprite>().CurrentSpriteName.StartsWith("blood") && e.transform.position.z == -0.5f);
 		Assert.Contains(Runtime.Sounds, s => s.StartsWith("SOUND_BLOOD_0"));
 		Assert.Contains(Runtime.Sounds, s => s.StartsWith("rocket_explosion"));
 		// The wave of six pays 3$ and 10 points each.
