@@ -10,8 +10,6 @@ public static class Scenes
 
 	public static void Register()
 	{
-		tk2dAnimatedSprite.ClipLengths["BLOOD_EXPLOSION"] = 0.5f;
-		tk2dAnimatedSprite.ClipLengths["BLACK_EXPLOSION"] = 0.5f;
 		tk2dAnimatedSprite.Loops.Add("btn_options_anim");
 		tk2dAnimatedSprite.Loops.Add("btn_wave_anim");
 		tk2dAnimatedSprite.Loops.Add("unit1");
@@ -348,7 +346,6 @@ public static class Scenes
 	{
 		Detonator d = Obj(name, null, Vector3.zero).AddComponent<Detonator>();
 		d.size = 1;
-		d.duration = 2;
 		return Prefab(d.gameObject);
 	}
 }

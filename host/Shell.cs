@@ -97,7 +97,7 @@ public static class Shell
 			Camera c = CameraOf(b);
 			Vector3 p = c != null ? c.WorldToScreenPoint(g.transform.position) : Vector3.zero;
 			if (!InFront(c, p) || p.x < 0 || p.x > Screen.width || p.y < 0 || p.y > Screen.height) continue;
-			tk2dSprite s = g.GetComponent<tk2dSprite>() ?? g.GetComponentInChildren<tk2dSprite>();
+			tk2dSprite s = g.GetComponentInChildren<tk2dSprite>();
 			sb.Append("button ").Append(g.name).Append(b.enabled ? " enabled " : " disabled ").Append(s != null ? s.CurrentSpriteName : "-")
 				.Append(" at ").Append(Mathf.RoundToInt(p.x)).Append(' ').Append(Mathf.RoundToInt(p.y)).Append('\n');
 		}

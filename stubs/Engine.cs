@@ -269,20 +269,19 @@ namespace UnityEngine {
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value.x, value.y, value.z); } }
-		public Vector3 lossyScale { get { return _parent == null ? localScale : Mul(_parent.lossyScale, localScale); } }
+		public Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
 		public Transform GetChild(int index) { return children[index]; }
 		public void Translate(Vector3 translation) { position = position + rotation * translation; }
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 
 		Vector3 ToWorld(Vector3 p) {
-			p = localPosition + localRotation * Mul(localScale, p);
+			p = localPosition + localRotation * Vector3.Scale(localScale, p);
 			return _parent == null ? p : _parent.ToWorld(p);
 		}
 		Vector3 ToLocal(Vector3 p) {
 			if (_parent != null) p = _parent.ToLocal(p);
 			return Div(Quaternion.Inverse(localRotation) * (p - localPosition), localScale);
 		}
-		static Vector3 Mul(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		static Vector3 Div(Vector3 a, Vector3 b) { return new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z); }
 	}
 }

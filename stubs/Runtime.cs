@@ -284,13 +284,11 @@ namespace UnityEngine {
 				catch (TargetInvocationException e) { Fail(b.GetType().Name + "." + name, e.InnerException); }
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver) {
-				var e = new Exception("SendMessage " + name + " has no receiver");
-				Console.Error.WriteLine(e.Message);
-				Errors.Add(e);
+				Fail("SendMessage", new Exception("SendMessage " + name + " has no receiver"));
 			}
 		}
 
-		static MethodInfo[] Handlers(Type type, string name) {
+		internal static MethodInfo[] Handlers(Type type, string name) {
 			var l = new List<MethodInfo>();
 			for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -319,15 +317,14 @@ namespace UnityEngine {
 		static Func<MonoBehaviour, object> Make(Type t, string name) { return (Func<MonoBehaviour, object>)Make(t, name, false); }
 
 		static Delegate Make(Type type, string name, bool flag) {
-			for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
-				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					ParameterInfo[] ps = m.GetParameters();
-					if (m.Name != name || m.IsGenericMethodDefinition || ps.Length > (flag ? 1 : 0) || ps.Length == 1 && ps[0].ParameterType != typeof(bool)) continue;
-					ParameterExpression b = Expression.Parameter(typeof(MonoBehaviour)), p = Expression.Parameter(typeof(bool));
-					Expression call = ps.Length == 1 ? Expression.Call(Expression.Convert(b, t), m, p) : Expression.Call(Expression.Convert(b, t), m);
-					call = m.ReturnType == typeof(void) ? Expression.Block(call, Expression.Constant(null)) : (Expression)Expression.Convert(call, typeof(object));
-					return flag ? Expression.Lambda<Func<MonoBehaviour, bool, object>>(call, b, p).Compile() : (Delegate)Expression.Lambda<Func<MonoBehaviour, object>>(call, b).Compile();
-				}
+			foreach (MethodInfo m in Runtime.Handlers(type, name)) {
+				ParameterInfo[] ps = m.GetParameters();
+				if (ps.Length > (flag ? 1 : 0) || ps.Length == 1 && ps[0].ParameterType != typeof(bool)) continue;
+				ParameterExpression b = Expression.Parameter(typeof(MonoBehaviour)), p = Expression.Parameter(typeof(bool));
+				Expression call = ps.Length == 1 ? Expression.Call(Expression.Convert(b, m.DeclaringType), m, p) : Expression.Call(Expression.Convert(b, m.DeclaringType), m);
+				call = m.ReturnType == typeof(void) ? Expression.Block(call, Expression.Constant(null)) : (Expression)Expression.Convert(call, typeof(object));
+				return flag ? Expression.Lambda<Func<MonoBehaviour, bool, object>>(call, b, p).Compile() : (Delegate)Expression.Lambda<Func<MonoBehaviour, object>>(call, b).Compile();
+			}
 			return null;
 		}
 	}

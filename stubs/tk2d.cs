@@ -29,18 +29,11 @@ public class tk2dSprite : MonoBehaviour
 
 public class tk2dAnimatedSprite : tk2dSprite
 {
-	public static Dictionary<string, float> ClipLengths = new Dictionary<string, float>();
 	public static HashSet<string> Loops = new HashSet<string>();
 
 	public string clipName;
 	bool playing;
 	float endTime;
-
-	public static float ClipLength(string name)
-	{
-		float length;
-		return name != null && ClipLengths.TryGetValue(name, out length) ? length : 0.5f;
-	}
 
 	public void Play() { Play(clipName); }
 
@@ -48,7 +41,7 @@ public class tk2dAnimatedSprite : tk2dSprite
 	{
 		clipName = name;
 		playing = true;
-		endTime = Time.time + ClipLength(name);
+		endTime = Time.time + 0.5f;
 	}
 
 	public void Stop() { playing = false; }

@@ -7,9 +7,6 @@ using Xunit;
 /// <summary>A level's session: the options panel, speed and pause, saving and continuing, rewarded videos,
 /// the level's end and the analytics events (jobs G7 to G12), then the saved game's rules.</summary>
 public class SessionTests {
-	// Drags a tower (0 machine gun, 1 rocket launcher) from its button to screen point x, y.
-	static void Build(Play play, int kind, int x, int y) => play.Do("down " + (58 + 96 * kind) + " 35", "move " + x + " " + y, "up");
-
 	static bool Shown(Play play, string button) => play.Do("show").Contains("button " + button + " enabled");
 
 	static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
@@ -26,7 +23,7 @@ public class SessionTests {
 	public void G7_OptionsPanelResumesRestartsSwitchesSoundAndExits() {
 		using var play = new Play();
 		play.EnterLevel();
-		Build(play, 0, 230, 420);
+		play.Build(0, 230, 420);
 		Assert.Equal(330, Play.Money);
 		play.Do("key Escape");
 		Assert.True(Shown(play, "ButtonResumeGame"));
@@ -71,7 +68,7 @@ public class SessionTests {
 	public void G9_ExitAndSaveKeepsTheLevelAndContinueRestoresItPaused() {
 		using var play = new Play();
 		play.EnterLevel();
-		Build(play, 0, 230, 420);
+		play.Build(0, 230, 420);
 		play.Do("press Button_Wave", "frames 1500", "press Button_Pause");
 		string money = Play.Text("Label_Money"), health = Play.Text("Label_Health"), wave = Play.Text("Label_Wave");
 		play.Do("press Button_Options", "press ButtonExitGameSave");
@@ -123,7 +120,7 @@ public class SessionTests {
 		play.Do("press Button_Speed", "press Button_Wave");
 		foreach (int[] t in Towers) {
 			while (Play.Money < (t[0] == 0 ? 20 : 50)) play.Do("frames 20");
-			Build(play, t[0], t[1], t[2]);
+			play.Build(t[0], t[1], t[2]);
 		}
 		for (int i = 0; i < 500 && !Play.Engine.isEndLevel; i++) play.Do("frames 20");
 		Match score = Regex.Match(Play.Text("Label_Info"), @"^HighScore: (\d+)$");
@@ -167,10 +164,10 @@ public class SessionTests {
 	public void SavedGame_LeavingTheAppKeepsUnitsTowersMoneyHealthAndWave() {
 		using var play = new Play();
 		play.EnterLevel();
-		Build(play, 0, 230, 420);
-		Build(play, 1, 380, 380);
+		play.Build(0, 230, 420);
+		play.Build(1, 380, 380);
 		play.Do("press Button_Wave", "frames 900");
-		Build(play, 0, 400, 340);
+		play.Build(0, 400, 340);
 		play.Do("frames 30", "pause");
 		string[] before = Field();
 		string labels = Play.Text("Label_Money") + Play.Text("Label_Health") + Play.Text("Label_Wave");
