@@ -98,10 +98,10 @@ public class Weapon : MonoBehaviour {
         VelosityMax                  = Velosity;
         isRemove                     = false;
         isDestroy                    = false;
-        FireRadius                   = (float)tower.FireRadiusWeapon;
+        FireRadius                   = tower.FireRadiusWeapon;
         direction                    = 0.0f;
         Power                        = tower.PowerCurrent;
-        PowerRadius                  = (float)tower.PowerRadius;
+        PowerRadius                  = tower.PowerRadius;
 		
 		sprite                       = GetComponentInChildren<tk2dSprite>();
         sprite.spriteId              = sprite.GetSpriteIdByName(tower.weaponImageName);
@@ -461,12 +461,12 @@ public class Weapon : MonoBehaviour {
         int imageRandom                  = Random.Range(1 , 4);
         sprite.spriteId                  = sprite.GetSpriteIdByName("black" + imageRandom.ToString());
         // Eight seconds at 60 FPS, four at 30.
-        durationSprite                   = (float)8 * ( gEngine.FPS / (float)60 );
+        durationSprite                   = 8f * ( gEngine.FPS / 60f );
         durationFadeSprite               = 2;
 
         // Scale is a percentage with an exclusive max: 180..229 becomes 1.8..2.29.
         int iScale                       = Random.Range(iScaleMin , iScaleMax);
-        float fScale                     = (float)iScale / (float)100;
+        float fScale                     = (float)iScale / 100f;
         sprite.transform.localScale      = new Vector3(fScale , fScale , 1);
 
         myTransform.eulerAngles          = new Vector3(0 , 0 , Random.Range(0 , 360));
@@ -591,7 +591,7 @@ public class Weapon : MonoBehaviour {
 
     public float absf(float a){
 
-        if(a < 0.0f){ return -(float)a; }
+        if(a < 0.0f){ return -a; }
 
         return a;
     }
@@ -604,9 +604,9 @@ public class Weapon : MonoBehaviour {
             float beta;
 
             // Near-vertical vectors take plus or minus pi/2 to avoid dividing by a tiny ax.
-            if(absf((float)ax) > EPSILON){
+            if(absf(ax) > EPSILON){
                 
-                beta                   = (float)ay / (float)ax;
+                beta                   = ay / ax;
                 beta                   = Mathf.Atan(beta);
                 
                 if(ax < 0.0f){ 

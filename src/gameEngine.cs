@@ -1257,7 +1257,7 @@ public class gameEngine : MonoBehaviour {
 		}
 		Transform parent = spriteTowerObject.transform.parent;
 		GameObject towerGO = parent.gameObject;
-		selectedTower = (Tower)towerGO.GetComponent<Tower>();
+		selectedTower = towerGO.GetComponent<Tower>();
 		ShowTowerInfo();
 		selectedTower.isShowRadius = true;
 		playSound(SOUND_BUTTON_TOWER_SELECTED);
@@ -1279,7 +1279,7 @@ public class gameEngine : MonoBehaviour {
 		if(selectedTower != null) {
 			// The remaining share is shown as progress; for example, a counter of 25 out of 100
 			// reads 75%.
-			int percentProg = (int)((float)selectedTower.counterAbilityProgress / (float)selectedTower.MaxCounterAbilityProgress * 100.0f);
+			int percentProg = (int)((float)selectedTower.counterAbilityProgress / selectedTower.MaxCounterAbilityProgress * 100.0f);
 			percentProg = 100 - percentProg;
 			labelActivate.text = "HELLFIRE " + percentProg.ToString() + "%";
 			labelActivate.Commit();
@@ -1791,7 +1791,7 @@ public class gameEngine : MonoBehaviour {
 
 	void ButtonClick_ExitGame() {
 		dataManager.SendMessage("SaveUserData");
-		GameObject Manager_Load_Level = (GameObject)Instantiate(FadeCameraPrefab) as GameObject;
+		GameObject Manager_Load_Level = (GameObject)Instantiate(FadeCameraPrefab);
 		Manager_Load_Level.SendMessage("startFade", "LevelScene");
 		Destroy(gameObject);
 	}
@@ -2028,14 +2028,14 @@ public class gameEngine : MonoBehaviour {
 	/// </summary>
 	void gameStartNextLevel() {
 		isEndLevel = true;
-		float koefHelsStart = (float)HealthCurrent / (float)HealthFull;
+		float koefHelsStart = (float)HealthCurrent / HealthFull;
 		float goldTime = 5.0f;
 		float koefGold = 5.0f * (1 - koefHelsStart);
 		goldTime = goldTime + koefGold;
 
 		float totalGlobalTime = levelData.gameGlobalTimeMax;
 		totalGlobalTime = totalGlobalTime * 2;
-		float realCounterGlobaltime1 = (int)(gameGlobalTime);
+		float realCounterGlobaltime1 = gameGlobalTime;
 		if(realCounterGlobaltime1 > totalGlobalTime) {
 			realCounterGlobaltime1 = totalGlobalTime;
 		}
@@ -2050,13 +2050,13 @@ public class gameEngine : MonoBehaviour {
 		// is 0, 1 or 2.
 		if(countRemoveBoss == 0 && HealthCurrent == HealthFull) {
 			if(dataManager.levelDifficultyValue == dataManager.DifficultyEasy) {
-				dataManager.DM_UnlockAchivements((int)dataManager.currentlevel, (int)0);
+				dataManager.DM_UnlockAchivements(dataManager.currentlevel, 0);
 			}
 			if(dataManager.levelDifficultyValue == dataManager.DifficultyMedium) {
-				dataManager.DM_UnlockAchivements((int)dataManager.currentlevel, (int)1);
+				dataManager.DM_UnlockAchivements(dataManager.currentlevel, 1);
 			}
 			if(dataManager.levelDifficultyValue == dataManager.DifficultyHard) {
-				dataManager.DM_UnlockAchivements((int)dataManager.currentlevel, (int)2);
+				dataManager.DM_UnlockAchivements(dataManager.currentlevel, 2);
 			}
 		}
 
@@ -2066,13 +2066,13 @@ public class gameEngine : MonoBehaviour {
 		}
 
 		if(dataManager.levelDifficultyValue == dataManager.DifficultyEasy) {
-			dataManager.DM_SubmitScore((int)dataManager.currentlevel, (int)0, (int)scores, (int)(gameTime / 2), (int)HealthCurrent);
+			dataManager.DM_SubmitScore(dataManager.currentlevel, 0, scores, gameTime / 2, HealthCurrent);
 		}
 		if(dataManager.levelDifficultyValue == dataManager.DifficultyMedium) {
-			dataManager.DM_SubmitScore((int)dataManager.currentlevel, (int)1, (int)scores, (int)(gameTime / 2), (int)HealthCurrent);
+			dataManager.DM_SubmitScore(dataManager.currentlevel, 1, scores, gameTime / 2, HealthCurrent);
 		}
 		if(dataManager.levelDifficultyValue == dataManager.DifficultyHard) {
-			dataManager.DM_SubmitScore((int)dataManager.currentlevel, (int)2, (int)scores, (int)(gameTime / 2), (int)HealthCurrent);
+			dataManager.DM_SubmitScore(dataManager.currentlevel, 2, scores, gameTime / 2, HealthCurrent);
 		}
 
 		if(dataManager.levelDifficultyValue == dataManager.DifficultyEasy) {
@@ -2153,7 +2153,7 @@ public class gameEngine : MonoBehaviour {
 		// centre (100, 60) gives cell 30*1024+50 = 30770, which is byte 3846, bit 2. A set bit
 		// means a tower may stand there.
 		int XY = (int)((int)(tower.centerFloat.y / 2f) * 1024f + (int)(tower.centerFloat.x / 2f));
-		int iob = (int)(XY / 8);
+		int iob = XY / 8;
 		if(iob >= bytesGrid.Length) {
 			return true;
 		}
@@ -2187,7 +2187,7 @@ public class gameEngine : MonoBehaviour {
 				return true;
 			}
 			XY = (int)((int)(y / 2f) * 1024f + (int)(x / 2f));
-			iob = (int)(XY / 8);
+			iob = XY / 8;
 
 			if(iob >= bytesGrid.Length) {
 				return true;
