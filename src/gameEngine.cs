@@ -296,8 +296,8 @@ public class gameEngine : MonoBehaviour {
 
 			float height = 2f * cameraMain.orthographicSize;
 			float width = height * cameraMain.aspect;
-			float playerX	= width / 2f - 3.20f;
-			GameObject panelRight = (GameObject)Instantiate(PanelRightPrefab, new Vector3(panels.transform.position.x + playerX, panels.transform.position.y + (4.661053f), panels.transform.position.z + 1.5f), Quaternion.identity);
+			float panelRightX	= width / 2f - 3.20f;
+			GameObject panelRight = (GameObject)Instantiate(PanelRightPrefab, new Vector3(panels.transform.position.x + panelRightX, panels.transform.position.y + (4.661053f), panels.transform.position.z + 1.5f), Quaternion.identity);
 			panelRight.transform.parent = panels.transform;
 		}
 
@@ -469,9 +469,9 @@ public class gameEngine : MonoBehaviour {
 		if(dataManager.IS_UNITY_ADS) {
 			StartCoroutine(CoroutineCheckGameAds());
 		} else {
-			var goLoadUS = GameObject.FindGameObjectWithTag("UnityAds");
-			if(goLoadUS != null) {
-				Destroy(goLoadUS);
+			var unityAdsObject = GameObject.FindGameObjectWithTag("UnityAds");
+			if(unityAdsObject != null) {
+				Destroy(unityAdsObject);
 			}
 		}
 	}
@@ -571,7 +571,7 @@ public class gameEngine : MonoBehaviour {
 			isSnake = false;
 			for(int i = 0; i < COUNT_POINTS_FOR_SNAKE; i++) {
 				// The shake offsets are clamped to the 64 by 48 world so the camera never shows
-				// past the map edges. The panel margins shrink the allowed vertical range.
+				// past the map edges. The panel margins widen the allowed vertical range.
 				Vector3 newPosition = new Vector3(cameraTransform.position.x + UnityEngine.Random.Range(-0.5f, 0.5f), cameraTransform.position.y + UnityEngine.Random.Range(-0.5f, 0.5f), cameraTransform.position.z);
 				float bottomDown = 1.35f * cameraMain.orthographicSize / 10;
 				float bottomUp = 1.80f * cameraMain.orthographicSize / 10;
@@ -579,21 +579,19 @@ public class gameEngine : MonoBehaviour {
 				float width = height * cameraMain.aspect;
 				float xMin	= width / 2f;
 				float xMax	= 64.0f - width / 2f;
-				float yMin	= 48.0f - height / 2f + bottomDown;
-				float yMax	= height / 2f - bottomUp;
+				float yMax	= 48.0f - height / 2f + bottomDown;
+				float yMin	= height / 2f - bottomUp;
 				if(newPosition.x < xMin) {
 					newPosition.x = xMin;
 				}
 				if(newPosition.x > xMax) {
 					newPosition.x = xMax;
 				}
-				// The y clamps use yMax as the lower bound and yMin as the upper bound, the
-				// reverse of their names.
-				if(newPosition.y < yMax) {
-					newPosition.y = yMax;
-				}
-				if(newPosition.y > yMin) {
+				if(newPosition.y < yMin) {
 					newPosition.y = yMin;
+				}
+				if(newPosition.y > yMax) {
+					newPosition.y = yMax;
 				}
 				arrShakePoints[i] = newPosition;
 			}
@@ -696,18 +694,18 @@ public class gameEngine : MonoBehaviour {
 	/// when the info label is empty or a single character, so other messages are not overwritten.
 	/// </summary>
 	private void showAirRaid() {
-		int airWave = -1;
+		int wavesToAirRaid = -1;
 		for(int i = CurrentWave; i <= CountWaves; i++) {
 			if(levelData.GetTheWavesPath(i - 1, 0) == 1) {
-				airWave = i - CurrentWave;
+				wavesToAirRaid = i - CurrentWave;
 				break;
 			}
 		}
-		if(airWave != -1) {
-			if(airWave != 0 && airWave <= 3) {
+		if(wavesToAirRaid != -1) {
+			if(wavesToAirRaid != 0 && wavesToAirRaid <= 3) {
 				string strLabel = "";
-				if(airWave != 1) {
-					strLabel = "AIR raid in " + airWave.ToString() + " waves";
+				if(wavesToAirRaid != 1) {
+					strLabel = "AIR raid in " + wavesToAirRaid.ToString() + " waves";
 				} else {
 					strLabel = "AIR raid in 1 wave";
 				}
@@ -809,8 +807,8 @@ public class gameEngine : MonoBehaviour {
 			if(unitEnemyItem.isRemove == true) {
 				continue;
 			}
-			int selectedPath = UnityEngine.Random.Range(0, MAX_ALTERNATIVE_PATH);
-			Vector2 point2 = levelData.PathMap[indexOfPath, selectedPath].PointsPath[0];
+			int selectedPathRandom = UnityEngine.Random.Range(0, MAX_ALTERNATIVE_PATH);
+			Vector2 point2 = levelData.PathMap[indexOfPath, selectedPathRandom].PointsPath[0];
 			// The radius is half the unit's diagonal; for example, a 30 by 40 unit gives 25.
 			float radius = unitEnemyItem.width * unitEnemyItem.width + unitEnemyItem.height * unitEnemyItem.height;
 			radius = Mathf.Sqrt(radius) / 2.0f;
@@ -862,15 +860,15 @@ public class gameEngine : MonoBehaviour {
 		// Spawning only happens while gameCounter sits exactly at 330. Between waves it counts up
 		// to 330, and any value above it moves on to the next wave below.
 		if(gameCounter == TIME_WAIT_NEXT_WAVE) {//time wait next wave
-			for(int index1 = 0; index1 < levelData.CountPathLevel; index1++) {
-				if(levelData.GetTheWavesPath(CurrentWave - 1, index1) == 0) {
+			for(int pathIndex = 0; pathIndex < levelData.CountPathLevel; pathIndex++) {
+				if(levelData.GetTheWavesPath(CurrentWave - 1, pathIndex) == 0) {
 					continue;
 				}
 				//step up 1.
-				arrayUnitType = levelData.arrayWaves[index1].UnitType;
-				arrayUnitInterval = levelData.arrayWaves[index1].UnitInterval;
-				arrayUnitCount = levelData.arrayWaves[index1].UnitCount;
-				int index = levelData.arrayWaves[index1].currentIndex;
+				arrayUnitType = levelData.arrayWaves[pathIndex].UnitType;
+				arrayUnitInterval = levelData.arrayWaves[pathIndex].UnitInterval;
+				arrayUnitCount = levelData.arrayWaves[pathIndex].UnitCount;
+				int index = levelData.arrayWaves[pathIndex].currentIndex;
 				// UnitType acts as a cursor list for each path. A positive entry is a unit to
 				// spawn, and a zero or negative entry ends the wave for that path. The index is
 				// stepped past it when the wave moves on.
@@ -880,9 +878,9 @@ public class gameEngine : MonoBehaviour {
 					// Each entry's interval is counted in frames of gameTimeCounter. The unit
 					// spawns when the counter equals the interval, and the counter then drops back
 					// by that amount.
-					if(levelData.arrayWaves[index1].gameTimeCounter == arrayUnitInterval[index]) {
-						levelData.arrayWaves[index1].gameTimeCounter -= arrayUnitInterval[index];
-						levelData.arrayWaves[index1].currentIndex++;
+					if(levelData.arrayWaves[pathIndex].gameTimeCounter == arrayUnitInterval[index]) {
+						levelData.arrayWaves[pathIndex].gameTimeCounter -= arrayUnitInterval[index];
+						levelData.arrayWaves[pathIndex].currentIndex++;
 
 						UnitEnemy unitEnemyItem = null;
 						bool isAir = false;
@@ -895,7 +893,7 @@ public class gameEngine : MonoBehaviour {
 							isAir = true;
 							break;
 						}
-						unitEnemyItem = createUnitEnemy(TypeUnitsCreate, index1, UnityEngine.Random.Range(0, MAX_ALTERNATIVE_PATH));
+						unitEnemyItem = createUnitEnemy(TypeUnitsCreate, pathIndex, UnityEngine.Random.Range(0, MAX_ALTERNATIVE_PATH));
 						if(unitEnemyItem != null) {
 							sizeCellPrevUnit = unitEnemyItem.width;
 							if(unitEnemyItem.height > sizeCellPrevUnit) {
@@ -915,15 +913,15 @@ public class gameEngine : MonoBehaviour {
 						if(arrayUnitCount[index] != 0) {
 							arrayUnitCount[index]--;
 							if(arrayUnitCount[index] != 0) {
-								levelData.arrayWaves[index1].currentIndex--;
+								levelData.arrayWaves[pathIndex].currentIndex--;
 							}
 						}
 					} else {
 						// The spawn timer only advances while the path entry point is clear. This
 						// keeps units from stacking on top of each other at the start of a path.
-						bool isCollision = isCollisionUnits(index1);
+						bool isCollision = isCollisionUnits(pathIndex);
 						if(isCollision == false) {
-							levelData.arrayWaves[index1].gameTimeCounter++;
+							levelData.arrayWaves[pathIndex].gameTimeCounter++;
 						}
 						gameLoopBusy = false;
 						continue;
@@ -932,11 +930,11 @@ public class gameEngine : MonoBehaviour {
 			}
 		} else if(cursorTargetCounter == 0 && CurrentWave < CountWaves) {
 			if(isDrawCursorCreated == false) {
-				for(int index1 = 0; index1 < levelData.CountPathLevel; index1++) {
-					if(levelData.GetTheWavesPath(CurrentWave - 1, index1) == 0) {
+				for(int pathIndex = 0; pathIndex < levelData.CountPathLevel; pathIndex++) {
+					if(levelData.GetTheWavesPath(CurrentWave - 1, pathIndex) == 0) {
 						continue;
 					}
-					drawCursor(index1);
+					drawCursor(pathIndex);
 				}
 				cursorTargetCounter = MAX_COUNTER_CURSOR_TARGET;
 				isDrawCursorCreated = true;
@@ -1021,14 +1019,14 @@ public class gameEngine : MonoBehaviour {
 
 		bool isPathEmpty = true;
 
-		for(int index1 = 0; index1 < levelData.CountPathLevel; index1++) {
-			if(levelData.GetTheWavesPath(CurrentWave - 1, index1) == 0) {
+		for(int pathIndex = 0; pathIndex < levelData.CountPathLevel; pathIndex++) {
+			if(levelData.GetTheWavesPath(CurrentWave - 1, pathIndex) == 0) {
 				continue;
 			}
-			arrayUnitType = levelData.arrayWaves[index1].UnitType;
-			arrayUnitInterval = levelData.arrayWaves[index1].UnitInterval;
-			arrayUnitCount = levelData.arrayWaves[index1].UnitCount;
-			int index = levelData.arrayWaves[index1].currentIndex;
+			arrayUnitType = levelData.arrayWaves[pathIndex].UnitType;
+			arrayUnitInterval = levelData.arrayWaves[pathIndex].UnitInterval;
+			arrayUnitCount = levelData.arrayWaves[pathIndex].UnitCount;
+			int index = levelData.arrayWaves[pathIndex].currentIndex;
 			if(arrayUnitType.Length <= index) {
 				continue;
 			}
@@ -1052,11 +1050,11 @@ public class gameEngine : MonoBehaviour {
 		// starts.
 		if(TIME_WAIT_NEXT_WAVE < gameCounter) {//add 330 timeout start wave
 			gameCounter = 0;
-			for(int index1 = 0; index1 < levelData.CountPathLevel; index1++) {
-				if(levelData.GetTheWavesPath(CurrentWave - 1, index1) == 0) {
+			for(int pathIndex = 0; pathIndex < levelData.CountPathLevel; pathIndex++) {
+				if(levelData.GetTheWavesPath(CurrentWave - 1, pathIndex) == 0) {
 					continue;
 				}
-				levelData.arrayWaves[index1].currentIndex++;
+				levelData.arrayWaves[pathIndex].currentIndex++;
 			}
 			CurrentWave++;
 			isDrawCursorCreated = false;
@@ -1162,16 +1160,16 @@ public class gameEngine : MonoBehaviour {
 
 	UnitEnemy createUnitEnemy(int UnitType, int selectedPath, int selectedPathRandom) {
 		countUnits++;
-		GameObject newObject1;
-		newObject1 = (GameObject)Instantiate(unitEnemyPrefab, new Vector3(0, 0, Z_LAYER_UNIT), Quaternion.identity);
-		newObject1.transform.parent = transform;
-		UnitEnemy unitEnemyItem1 = (UnitEnemy)newObject1.GetComponent("UnitEnemy");
-		unitEnemyItem1.UnitType = UnitType;
-		unitEnemyItem1.unitNumber = countUnits;
-		unitEnemyItem1.selectedPathRandom = selectedPathRandom;
-		unitEnemyItem1.selectedPath = selectedPath;
-		unitEnemyItem1.Init();
-		return unitEnemyItem1;
+		GameObject newObject;
+		newObject = (GameObject)Instantiate(unitEnemyPrefab, new Vector3(0, 0, Z_LAYER_UNIT), Quaternion.identity);
+		newObject.transform.parent = transform;
+		UnitEnemy unitEnemyItem = (UnitEnemy)newObject.GetComponent("UnitEnemy");
+		unitEnemyItem.UnitType = UnitType;
+		unitEnemyItem.unitNumber = countUnits;
+		unitEnemyItem.selectedPathRandom = selectedPathRandom;
+		unitEnemyItem.selectedPath = selectedPath;
+		unitEnemyItem.Init();
+		return unitEnemyItem;
 	}
 
 	/// <summary>
@@ -1392,17 +1390,17 @@ public class gameEngine : MonoBehaviour {
 			// The upgrade time shown is 2 to the power of stage+2 seconds; for example, stage 0
 			// shows 4.
 			int timeUpgrade = (int)Mathf.Pow(2, selectedTower.UpgradeStage + 2);
-			int strPowerview = selectedTower.PowerView;
-			int strPowerViewNew = (int)(selectedTower.PowerView * COEFFICIENT_POWER);
-			int firstFireRadius = (int)(selectedTower.FireRadius);
-			int secondFireRadius = (int)(selectedTower.FireRadius * COEFFICIENT_FIRE_RADIUS);
+			int powerView = selectedTower.PowerView;
+			int powerViewNext = (int)(selectedTower.PowerView * COEFFICIENT_POWER);
+			int fireRadius = (int)(selectedTower.FireRadius);
+			int fireRadiusNext = (int)(selectedTower.FireRadius * COEFFICIENT_FIRE_RADIUS);
 
 			if(selectedTower.MaxUpgradeValue > selectedTower.UpgradeStage) {
-				labelTowerInfo.text = "Power " + strPowerview.ToString() + " > " + strPowerViewNew.ToString() + "\n"
-						+ "Fire range " + firstFireRadius.ToString() + " > " + secondFireRadius.ToString() + "\n"
+				labelTowerInfo.text = "Power " + powerView.ToString() + " > " + powerViewNext.ToString() + "\n"
+						+ "Fire range " + fireRadius.ToString() + " > " + fireRadiusNext.ToString() + "\n"
 						+ "Upgrade time " + timeUpgrade.ToString() + " sec";
 			} else {
-				labelTowerInfo.text = "Power " + strPowerview.ToString() + "\n" + "Fire range " + firstFireRadius.ToString() + "\n" + "Upgrade full";
+				labelTowerInfo.text = "Power " + powerView.ToString() + "\n" + "Fire range " + fireRadius.ToString() + "\n" + "Upgrade full";
 			}
 			labelTowerInfo.Commit();
 
@@ -1560,7 +1558,7 @@ public class gameEngine : MonoBehaviour {
 
 	void initTowerLabelPanel() {
 		Color clr = new Color(255.0f / 255.0f, 240.0f / 255.0f, 163.0f / 255.0f);
-		Color clrActive = new Color(230.0f / 255.0f, 30.0f / 255.0f, 30.0f / 255.0f);
+		Color clrInactive = new Color(230.0f / 255.0f, 30.0f / 255.0f, 30.0f / 255.0f);
 		// IsTowers slots follow the button order machine gun, rocket, nitrogen, lightning,
 		// flamethrower, howitzer. A value of -1 locks the button for this level.
 		if (levelData.IsTowers[0] != -1) {
@@ -1569,7 +1567,7 @@ public class gameEngine : MonoBehaviour {
 				sprite_MachineGun.spriteId = sprite_MachineGun.GetSpriteIdByName("tower1_icon_active");
 				button_MachineGun.enabled = true;
 			} else {
-				label_MachineGun.color = clrActive;
+				label_MachineGun.color = clrInactive;
 				sprite_MachineGun.spriteId = sprite_MachineGun.GetSpriteIdByName("tower1_icon_noactive");
 				button_MachineGun.enabled = false;
 			}
@@ -1585,7 +1583,7 @@ public class gameEngine : MonoBehaviour {
 				sprite_RocketLauncher.spriteId = sprite_RocketLauncher.GetSpriteIdByName("tower2_icon_active");
 				button_RocketLauncher.enabled = true;
 			} else {
-				label_RocketLauncher.color = clrActive;
+				label_RocketLauncher.color = clrInactive;
 				sprite_RocketLauncher.spriteId = sprite_RocketLauncher.GetSpriteIdByName("tower2_icon_noactive");
 				button_RocketLauncher.enabled = false;
 			}
@@ -1601,7 +1599,7 @@ public class gameEngine : MonoBehaviour {
 				sprite_Nitrogen.spriteId = sprite_Nitrogen.GetSpriteIdByName("tower4_icon_active");
 				button_Nitrogen.enabled = true;
 			} else {
-				label_Nitrogen.color = clrActive;
+				label_Nitrogen.color = clrInactive;
 				sprite_Nitrogen.spriteId = sprite_Nitrogen.GetSpriteIdByName("tower4_icon_noactive");
 				button_Nitrogen.enabled = false;
 			}
@@ -1617,7 +1615,7 @@ public class gameEngine : MonoBehaviour {
 				sprite_Lightning.spriteId = sprite_Lightning.GetSpriteIdByName("tower3_icon_active");
 				button_Lightning.enabled = true;
 			} else {
-				label_Lightning.color = clrActive;
+				label_Lightning.color = clrInactive;
 				sprite_Lightning.spriteId = sprite_Lightning.GetSpriteIdByName("tower3_icon_noactive");
 				button_Lightning.enabled = false;
 			}
@@ -1633,7 +1631,7 @@ public class gameEngine : MonoBehaviour {
 				sprite_Flamethrower.spriteId = sprite_Flamethrower.GetSpriteIdByName("tower5_icon_active");
 				button_Flamethrower.enabled = true;
 			} else {
-				label_Flamethrower.color = clrActive;
+				label_Flamethrower.color = clrInactive;
 				sprite_Flamethrower.spriteId = sprite_Flamethrower.GetSpriteIdByName("tower5_icon_noactive");
 				button_Flamethrower.enabled = false;
 			}
@@ -1649,7 +1647,7 @@ public class gameEngine : MonoBehaviour {
 				sprite_Howitzer.spriteId = sprite_Howitzer.GetSpriteIdByName("tower6_icon_active");
 				button_Howitzer.enabled = true;
 			} else {
-				label_Howitzer.color = clrActive;
+				label_Howitzer.color = clrInactive;
 				sprite_Howitzer.spriteId = sprite_Howitzer.GetSpriteIdByName("tower6_icon_noactive");
 				button_Howitzer.enabled = false;
 			}
@@ -1791,8 +1789,8 @@ public class gameEngine : MonoBehaviour {
 
 	void ButtonClick_ExitGame() {
 		dataManager.SendMessage("SaveUserData");
-		GameObject Manager_Load_Level = (GameObject)Instantiate(FadeCameraPrefab);
-		Manager_Load_Level.SendMessage("startFade", "LevelScene");
+		GameObject fadeCamera = (GameObject)Instantiate(FadeCameraPrefab);
+		fadeCamera.SendMessage("startFade", "LevelScene");
 		Destroy(gameObject);
 	}
 
@@ -1902,9 +1900,9 @@ public class gameEngine : MonoBehaviour {
 	}
 
 	private float getR(Vector2 point1, Vector2 point2) {
-		float x1 = point1.x - point2.x;
-		float y1 = point1.y - point2.y;
-		return Mathf.Sqrt(x1 * x1 + y1 * y1);
+		float dx = point1.x - point2.x;
+		float dy = point1.y - point2.y;
+		return Mathf.Sqrt(dx * dx + dy * dy);
 	}
 
 	private bool checkR(Vector2 point1, Vector2 point2, float r) {
@@ -1946,24 +1944,24 @@ public class gameEngine : MonoBehaviour {
 				Vector2 pos = point1 - point2;
 				pos.Normalize();
 				float angle = GetAngel(pos.x, pos.y);
-				Vector3 pos33 = new Vector3(point1.x / scalePoints, point1.y / scalePoints, Z_LAYER_UNIT);
-				bool isExist_01 = false;
+				Vector3 markerPosition = new Vector3(point1.x / scalePoints, point1.y / scalePoints, Z_LAYER_UNIT);
+				bool isMarkerNear = false;
 				GameObject[] listObjectEffects = GameObject.FindGameObjectsWithTag("SpriteEffect");
 				if(listObjectEffects != null) {
 					for(int k = 0; k < listObjectEffects.Length; k++) {
 						if(listObjectEffects[k] != null) {
-							float length_01 = Vector3.Distance(listObjectEffects[k].transform.position, pos33);
-							if(length_01 < 1f) {
-								isExist_01 = true;
+							float distance = Vector3.Distance(listObjectEffects[k].transform.position, markerPosition);
+							if(distance < 1f) {
+								isMarkerNear = true;
 								break;
 							}
 						}
 					}
 				}
-				if(isExist_01) {
+				if(isMarkerNear) {
 					j += 10;
 				} else {
-					GameObject gameObjectNew = (GameObject)Instantiate(explosion.SpriteEffectPrefab, pos33, Quaternion.identity);
+					GameObject gameObjectNew = (GameObject)Instantiate(explosion.SpriteEffectPrefab, markerPosition, Quaternion.identity);
 					gameObjectNew.isStatic = true;
 					SpriteEffect spriteEffect = gameObjectNew.GetComponent<SpriteEffect>();
 					gameObjectNew.transform.parent = transform;
@@ -2028,22 +2026,22 @@ public class gameEngine : MonoBehaviour {
 	/// </summary>
 	void gameStartNextLevel() {
 		isEndLevel = true;
-		float koefHelsStart = (float)HealthCurrent / HealthFull;
+		float healthLeftRatio = (float)HealthCurrent / HealthFull;
 		float goldTime = 5.0f;
-		float koefGold = 5.0f * (1 - koefHelsStart);
+		float koefGold = 5.0f * (1 - healthLeftRatio);
 		goldTime = goldTime + koefGold;
 
 		float totalGlobalTime = levelData.gameGlobalTimeMax;
 		totalGlobalTime = totalGlobalTime * 2;
-		float realCounterGlobaltime1 = gameGlobalTime;
-		if(realCounterGlobaltime1 > totalGlobalTime) {
-			realCounterGlobaltime1 = totalGlobalTime;
+		float elapsedTime = gameGlobalTime;
+		if(elapsedTime > totalGlobalTime) {
+			elapsedTime = totalGlobalTime;
 		}
 
-		int tickScore = (int)(totalGlobalTime / goldTime - realCounterGlobaltime1 / goldTime);
+		int timeBonus = (int)(totalGlobalTime / goldTime - elapsedTime / goldTime);
 
-		if(tickScore > 0) {
-			scores += tickScore;
+		if(timeBonus > 0) {
+			scores += timeBonus;
 		}
 
 		// The achievement needs zero bosses escaped and full health. The difficulty index passed
@@ -2060,7 +2058,7 @@ public class gameEngine : MonoBehaviour {
 			}
 		}
 
-		scores = (int)(scores * koefHelsStart);
+		scores = (int)(scores * healthLeftRatio);
 		if(scores < 1) {
 			scores = 1;
 		}
@@ -2076,22 +2074,22 @@ public class gameEngine : MonoBehaviour {
 		}
 
 		if(dataManager.levelDifficultyValue == dataManager.DifficultyEasy) {
-			int scrores = dataManager.levelScoreEasy[dataManager.currentlevel - 1];
-			if(scores > scrores) {
+			int savedScore = dataManager.levelScoreEasy[dataManager.currentlevel - 1];
+			if(scores > savedScore) {
 				dataManager.levelScoreEasy[dataManager.currentlevel - 1] = scores;
 			}
 			dataManager.levelHealthEasy[dataManager.currentlevel - 1] = HealthCurrent;
 		}
 		if(dataManager.levelDifficultyValue == dataManager.DifficultyMedium) {
-			int scrores = dataManager.levelScoreMedium[dataManager.currentlevel - 1];
-			if(scores > scrores) {
+			int savedScore = dataManager.levelScoreMedium[dataManager.currentlevel - 1];
+			if(scores > savedScore) {
 				dataManager.levelScoreMedium[dataManager.currentlevel - 1] = scores;
 			}
 			dataManager.levelHealthMedium[dataManager.currentlevel - 1] = HealthCurrent;
 		}
 		if(dataManager.levelDifficultyValue == dataManager.DifficultyHard) {
-			int scrores = dataManager.levelScoreHard[dataManager.currentlevel - 1];
-			if(scores > scrores) {
+			int savedScore = dataManager.levelScoreHard[dataManager.currentlevel - 1];
+			if(scores > savedScore) {
 				dataManager.levelScoreHard[dataManager.currentlevel - 1] = scores;
 			}
 			dataManager.levelHealthHard[dataManager.currentlevel - 1] = HealthCurrent;
@@ -2152,25 +2150,25 @@ public class gameEngine : MonoBehaviour {
 		// The placement grid is a bit array at half resolution, 1024 cells per row. For example,
 		// centre (100, 60) gives cell 30*1024+50 = 30770, which is byte 3846, bit 2. A set bit
 		// means a tower may stand there.
-		int XY = (int)((int)(tower.centerFloat.y / 2f) * 1024f + (int)(tower.centerFloat.x / 2f));
-		int iob = XY / 8;
-		if(iob >= bytesGrid.Length) {
+		int cell = (int)((int)(tower.centerFloat.y / 2f) * 1024f + (int)(tower.centerFloat.x / 2f));
+		int byteIndex = cell / 8;
+		if(byteIndex >= bytesGrid.Length) {
 			return true;
 		}
-		if(iob < 0) {
+		if(byteIndex < 0) {
 			return true;
 		}
 
-		byte bt = bytesGrid[iob];
-		int i2 = XY % 8;
-		int res = bt & (1 << i2);
+		byte bt = bytesGrid[byteIndex];
+		int bitIndex = cell % 8;
+		int res = bt & (1 << bitIndex);
 		if(res == 0) {
 			tower.setTowerRadiusColor(tower.radarError);
 			return true;
 		}
 
 		float angle = 0;
-		int countPoints = 8; /// 8 points with 8 angles
+		int countPoints = 8; // 8 points with 8 angles
 		float x;
 		float y;
 		bool isNotCollisionBase = true;
@@ -2186,18 +2184,18 @@ public class gameEngine : MonoBehaviour {
 				tower.setTowerRadiusColor(tower.radarError);
 				return true;
 			}
-			XY = (int)((int)(y / 2f) * 1024f + (int)(x / 2f));
-			iob = XY / 8;
+			cell = (int)((int)(y / 2f) * 1024f + (int)(x / 2f));
+			byteIndex = cell / 8;
 
-			if(iob >= bytesGrid.Length) {
+			if(byteIndex >= bytesGrid.Length) {
 				return true;
 			}
-			if(iob < 0) {
+			if(byteIndex < 0) {
 				return true;
 			}
-			bt = bytesGrid[iob];
-			i2 = XY % 8;
-			res = bt & (1 << i2);
+			bt = bytesGrid[byteIndex];
+			bitIndex = cell % 8;
+			res = bt & (1 << bitIndex);
 			if(res == 0) {
 				isNotCollisionBase = false;
 			}
@@ -2279,7 +2277,7 @@ public class gameEngine : MonoBehaviour {
 	/// put back to its old value.
 	/// </summary>
 	void SaveGameState() {
-		bool isPause_old = isPause;
+		bool wasPaused = isPause;
 		isPause = true;
 		string strKeyPrefix = dataManager.GenerateKeySave();
 		string playerData = PlayerDataToString();
@@ -2287,14 +2285,14 @@ public class gameEngine : MonoBehaviour {
 
 		// The count key read and deleted here is the ground-unit count key, but it numbers every
 		// object tagged UnitEnemy, air units included.
-		int prevCountUnitEnemyAir = PlayerPrefs.GetInt (strKeyPrefix + STR_UNIT_ENEMY_COUNT, -1);
-		if(prevCountUnitEnemyAir != -1) {
-			for(int i = 1; i <= prevCountUnitEnemyAir; i++) {
+		int prevCountUnitEnemy = PlayerPrefs.GetInt (strKeyPrefix + STR_UNIT_ENEMY_COUNT, -1);
+		if(prevCountUnitEnemy != -1) {
+			for(int i = 1; i <= prevCountUnitEnemy; i++) {
 				PlayerPrefs.DeleteKey(strKeyPrefix + STR_UNIT_ENEMY + i.ToString());
 			}
 			PlayerPrefs.DeleteKey(strKeyPrefix + STR_UNIT_ENEMY_COUNT);
 		}
-		int cAir = 0;
+		int countSaved = 0;
 		GameObject[] listObjectUnitsEnemy = GameObject.FindGameObjectsWithTag("UnitEnemy");
 		// With no tagged units, both the entries and the count were already deleted above, so a
 		// later load reads -1 and creates nothing.
@@ -2320,12 +2318,12 @@ public class gameEngine : MonoBehaviour {
 				if(strUnit.Length == 0) {
 					continue;
 				}
-				cAir++;
+				countSaved++;
 				// Entries are numbered from 1 with no gaps. A skipped unit does not use up a
 				// number, so the loader can walk 1 to count.
-				PlayerPrefs.SetString (strKeyPrefix + STR_UNIT_ENEMY + cAir, strUnit);
+				PlayerPrefs.SetString (strKeyPrefix + STR_UNIT_ENEMY + countSaved, strUnit);
 			}
-			PlayerPrefs.SetInt (strKeyPrefix + STR_UNIT_ENEMY_COUNT, cAir);
+			PlayerPrefs.SetInt (strKeyPrefix + STR_UNIT_ENEMY_COUNT, countSaved);
 		}
 
 
@@ -2336,7 +2334,7 @@ public class gameEngine : MonoBehaviour {
 			}
 			PlayerPrefs.DeleteKey(strKeyPrefix + STR_TOWER_COUNT);
 		}
-		cAir = 0;
+		countSaved = 0;
 		GameObject[] listObjectTowers = GameObject.FindGameObjectsWithTag("Tower");
 		if(listObjectTowers.Length != 0) {
 			foreach(GameObject goItem in listObjectTowers) {
@@ -2357,12 +2355,12 @@ public class gameEngine : MonoBehaviour {
 				if(strTower.Length == 0) {
 					continue;
 				}
-				cAir++;
-				PlayerPrefs.SetString (strKeyPrefix + STR_TOWER + cAir, strTower);
+				countSaved++;
+				PlayerPrefs.SetString (strKeyPrefix + STR_TOWER + countSaved, strTower);
 			}
-			PlayerPrefs.SetInt (strKeyPrefix + STR_TOWER_COUNT, cAir);
+			PlayerPrefs.SetInt (strKeyPrefix + STR_TOWER_COUNT, countSaved);
 		}
-		isPause = isPause_old;
+		isPause = wasPaused;
 	}
 	
 	/// <summary>
@@ -2391,9 +2389,9 @@ public class gameEngine : MonoBehaviour {
 		int prevCount = PlayerPrefs.GetInt (strKeyPrefix + STR_UNIT_ENEMY_COUNT, -1);
 		if(prevCount != -1) {
 			for(int i = 1; i <= prevCount; i++) {
-				string strAir = PlayerPrefs.GetString (strKeyPrefix + STR_UNIT_ENEMY + i.ToString(), string.Empty);
-				if(strAir.Length != 0) {
-					CreateUnitEnemyFromString(strAir);
+				string strUnit = PlayerPrefs.GetString (strKeyPrefix + STR_UNIT_ENEMY + i.ToString(), string.Empty);
+				if(strUnit.Length != 0) {
+					CreateUnitEnemyFromString(strUnit);
 				}
 			}
 		}
@@ -2971,15 +2969,15 @@ public class gameEngine : MonoBehaviour {
 			float PowerCurrent__SAVE;
 			if(!float.TryParse(arrStr[28], out PowerCurrent__SAVE)) { isConvertErr = true; }
 
-			Vector3 postNew1 = new Vector3(transformPositionX, transformPositionY, transformPositionZ);
-			GameObject newObject = (GameObject)Instantiate(TowerPrefab[UnitType - TOWER_TYPE_BASE - 1], postNew1, Quaternion.identity);
+			Vector3 towerPosition = new Vector3(transformPositionX, transformPositionY, transformPositionZ);
+			GameObject newObject = (GameObject)Instantiate(TowerPrefab[UnitType - TOWER_TYPE_BASE - 1], towerPosition, Quaternion.identity);
 			newObject.transform.parent = transform;
 			Tower tower = newObject.GetComponent<Tower>();
 
 			tower.UnitType = UnitType;
 			tower.mountNumberPrefab = levelData.mountNumberPrefab;
 			tower.centerFloat = new Vector2(centerFloatX, centerFloatY);
-			tower.transform.position = postNew1;
+			tower.transform.position = towerPosition;
 			tower.Init();
 
 			if(UpgradeStage > tower.MaxUpgradeValue) {
@@ -3048,79 +3046,79 @@ public class gameEngine : MonoBehaviour {
 	/// </summary>
 	string PlayerDataToString() {
 		int count = 1;
-		float skd = gameSpeedFloat; //1
+		float gameSpeedSave = gameSpeedFloat; //1
 		count++;
 
 		int HealthCurrentSave = HealthCurrent; //2
 		count++;
 
-		int HealthFullSave = HealthFull; //3
+		int HealthFullSave = HealthFull; //25
 		count++;
 
-		int MoneyCountSave = MoneyCount; //4
+		int MoneyCountSave = MoneyCount; //3
 		count++;
 
-		int scoresSave = scores; //5
+		int scoresSave = scores; //4
 		count++;
 
-		int gameGlobalTimeSave = gameGlobalTime; //6
+		int gameGlobalTimeSave = gameGlobalTime; //5
 		count++;
 
-		int gameTimeSave = gameTime; //7
+		int gameTimeSave = gameTime; //6
 		count++;
 
-		int gameCounterSave = gameCounter; //8
+		int gameCounterSave = gameCounter; //7
 		count++;
 
-		int CountPathLevel = levelData.CountPathLevel; //9
+		int CountPathLevel = levelData.CountPathLevel; //8
 		count++;
 
-		int cur_0 = 0; //10
+		int cur_0 = 0; //9
 		count++;
 
-		int cur_1 = 0; //11
+		int cur_1 = 0; //10
 		count++;
 
-		int cur_2 = 0; //12
+		int cur_2 = 0; //11
 		count++;
 
-		int cur_3 = 0; //13
+		int cur_3 = 0; //12
 		count++;
 
-		int cur_4 = 0; //14
+		int cur_4 = 0; //13
 		count++;
 
-		int cur_5 = 0; //15
+		int cur_5 = 0; //14
 		count++;
 
-		int cur_6 = 0; //16
+		int cur_6 = 0; //15
 		count++;
 
-		int levelSave = dataManager.currentlevel; //17
+		int levelSave = dataManager.currentlevel; //16
 		count++;
 
-		int CurrentWaveSave = CurrentWave; //18
+		int CurrentWaveSave = CurrentWave; //17
 		count++;
 
-		float difficulty = dataManager.levelDifficultyValue; //19
+		float difficulty = dataManager.levelDifficultyValue; //18
 		count++;
 		
-		bool isFirstWaveSave = isFirstWave; //20
+		bool isFirstWaveSave = isFirstWave; //19
 		count++;
 
-		bool isStartNextWaveSave = isStartNextWave; //21
+		bool isStartNextWaveSave = isStartNextWave; //20
 		count++;
 
-		bool gameLoopBusySave = gameLoopBusy; //22
+		bool gameLoopBusySave = gameLoopBusy; //21
 		count++;
 
-		int statusButtonWaveSave = statusButtonWave; //23
+		int statusButtonWaveSave = statusButtonWave; //22
 		count++;
 
-		string strLabelWave = label_Wave.text;//24
+		string strLabelWave = label_Wave.text;//23
 		count++;
 
-		string strLabelInfo = label_Info.text;//25
+		string strLabelInfo = label_Info.text;//24
 		count++;
 
 		for(int i = 0; i < levelData.CountPathLevel; i++) {
@@ -3139,7 +3137,7 @@ public class gameEngine : MonoBehaviour {
 		string strID = string.Empty;
 		strID += count.ToString();
 		strID += "|";
-		strID += skd;
+		strID += gameSpeedSave;
 		strID += "|";
 		strID += HealthCurrentSave;
 		strID += "|";
@@ -3216,8 +3214,8 @@ public class gameEngine : MonoBehaviour {
 		}
 
 		if(arrStr.Length >= 25) {
-			float skd;
-			if(!float.TryParse(arrStr[1], out skd)) { isConvertErr = true; }
+			float gameSpeedSave;
+			if(!float.TryParse(arrStr[1], out gameSpeedSave)) { isConvertErr = true; }
 
 			int HealthCurrentSave;
 			if(!int.TryParse(arrStr[2], out HealthCurrentSave)) { isConvertErr = true; }
@@ -3290,16 +3288,16 @@ public class gameEngine : MonoBehaviour {
 				if(!int.TryParse(arrStr[25], out HealthFullSave)) { isConvertErr = true; }
 			}
 
-			bool endError = false;
+			bool isOtherLevel = false;
 			if(level != dataManager.currentlevel) {
-				endError = true;
+				isOtherLevel = true;
 			}
 			// This is an exact float comparison. It only holds because the same value that was
 			// written to the string is parsed back.
 			if(difficulty != dataManager.levelDifficultyValue) {
-				endError = true;
+				isOtherLevel = true;
 			}
-			if(endError) {
+			if(isOtherLevel) {
 				return false;
 			}
 			for(int i = 0; i < levelData.CountPathLevel; i++) {
@@ -3313,7 +3311,7 @@ public class gameEngine : MonoBehaviour {
 					case 6:levelData.arrayWaves[i].currentIndex = cur_6; break;
 				}
 			}
-			gameSpeedFloat = skd;
+			gameSpeedFloat = gameSpeedSave;
 			if(gameSpeedFloat == 1f) {
 				sprite_ButtonSpeed.spriteId = sprite_ButtonSpeed.GetSpriteIdByName("btn_speed");
 				Time.fixedDeltaTime = 0.04f;
