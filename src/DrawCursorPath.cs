@@ -42,7 +42,7 @@ public class DrawCursorPath : MonoBehaviour {
 
 	void setDirectionPosition() {
 		Vector2 d = points[index] - centerFloat;
-		transform.eulerAngles = new Vector3(0.0f , 0.0f , (gEngine.GetAngel(d.x , d.y) * Mathf.Rad2Deg) + 180.0f);
+		transform.eulerAngles = new Vector3(0.0f , 0.0f , (gEngine.GetAngle(d.x , d.y) * Mathf.Rad2Deg) + 180.0f);
 		transform.position    = new Vector3(centerFloat.x / gEngine.scalePoints , centerFloat.y / gEngine.scalePoints , Z_LAYER_UNIT);
 	}
 }

@@ -300,8 +300,8 @@ public class Explosion : MonoBehaviour
 			break;
 			
 			case TYPE_EXPLOSION_SMOKE:
-					GameObject explosion_size = (GameObject)Instantiate(Explosion_SMOKE_Prefab, new Vector3(position.x / scalePoints, position.y / scalePoints, Z_LAYER_EXPLOSION), Quaternion.identity);
-					explosion_size.transform.parent = transform;
+					GameObject explosionObject = (GameObject)Instantiate(Explosion_SMOKE_Prefab, new Vector3(position.x / scalePoints, position.y / scalePoints, Z_LAYER_EXPLOSION), Quaternion.identity);
+					explosionObject.transform.parent = transform;
 			break;
 		}
 	}
@@ -310,12 +310,12 @@ public class Explosion : MonoBehaviour
 	
 	private void ExplodeMISSILE(Vector2 position, float szExplosion)
 	{
-			GameObject explosion_size = (GameObject)Instantiate(Explosion_MISSLE_Prefab, new Vector3(position.x / scalePoints, position.y / scalePoints, Z_LAYER_EXPLOSION), Quaternion.identity);
-			if(explosion_size != null)
+			GameObject explosionObject = (GameObject)Instantiate(Explosion_MISSLE_Prefab, new Vector3(position.x / scalePoints, position.y / scalePoints, Z_LAYER_EXPLOSION), Quaternion.identity);
+			if(explosionObject != null)
 			{
-				explosion_size.transform.parent = transform;
-				Detonator detonator = explosion_size.GetComponent<Detonator>();
-				if(explosion_size != null && detonator != null)
+				explosionObject.transform.parent = transform;
+				Detonator detonator = explosionObject.GetComponent<Detonator>();
+				if(explosionObject != null && detonator != null)
 				{
 						// At normal speed the blast lasts 2 s, at any other game speed 1 s.
 						if(gEngine.gameSpeedFloat == 1f)
@@ -334,12 +334,12 @@ public class Explosion : MonoBehaviour
 	
 	private void ExplodeHOWITZER(Vector2 position, float szExplosion)
 	{
-			GameObject explosion_size = (GameObject)Instantiate(Explosion_HOWITZER_Prefab, new Vector3(position.x / scalePoints, position.y / scalePoints, Z_LAYER_EXPLOSION), Quaternion.identity);
-			if(explosion_size != null)
+			GameObject explosionObject = (GameObject)Instantiate(Explosion_HOWITZER_Prefab, new Vector3(position.x / scalePoints, position.y / scalePoints, Z_LAYER_EXPLOSION), Quaternion.identity);
+			if(explosionObject != null)
 			{
-				explosion_size.transform.parent = transform;
-				Detonator detonator = explosion_size.GetComponent<Detonator>();
-				if(explosion_size != null && detonator != null)
+				explosionObject.transform.parent = transform;
+				Detonator detonator = explosionObject.GetComponent<Detonator>();
+				if(explosionObject != null && detonator != null)
 				{
 						if(gEngine.gameSpeedFloat == 1f)
 							detonator.duration = 2.0f;
@@ -355,12 +355,12 @@ public class Explosion : MonoBehaviour
 	private void ExplodeUnits(Vector2 position, float szExplosion)
 	{
 		//INVISIBLE_EXPLOSION
-		GameObject explosion_size = (GameObject)Instantiate(Explosion_UNITS_Prefab, new Vector3(position.x / scalePoints, position.y / scalePoints, Z_LAYER_EXPLOSION), Quaternion.identity);
-		if(explosion_size != null)
+		GameObject explosionObject = (GameObject)Instantiate(Explosion_UNITS_Prefab, new Vector3(position.x / scalePoints, position.y / scalePoints, Z_LAYER_EXPLOSION), Quaternion.identity);
+		if(explosionObject != null)
 		{
-			explosion_size.transform.parent = transform;
-			Detonator detonator = explosion_size.GetComponent<Detonator>();
-			if(explosion_size != null && detonator != null)
+			explosionObject.transform.parent = transform;
+			Detonator detonator = explosionObject.GetComponent<Detonator>();
+			if(explosionObject != null && detonator != null)
 			{
 					if(gEngine.gameSpeedFloat == 1f)
 						detonator.duration = 2.0f;

@@ -336,7 +336,7 @@ public class Tower : MonoBehaviour {
 			return;
 		}
 		Vector2 d = target.centerFloat - centerFloat;
-		direction = gEngine.GetAngel(d.x, d.y);
+		direction = gEngine.GetAngle(d.x, d.y);
 		angleTower = direction * Mathf.Rad2Deg;
 		spriteAngleTower = angleTower + 180.0f;
 		myTransform.eulerAngles = new Vector3(0, 0, spriteAngleTower);

@@ -108,7 +108,7 @@ public class UnitEnemy : MonoBehaviour {
 	void setDirectionPosition() {
 		Vector2 d = TargetCoordinateFloat - centerFloat;
 		if(d.sqrMagnitude > 0.0001f) {
-			direction = gEngine.GetAngel(d.x , d.y);
+			direction = gEngine.GetAngle(d.x , d.y);
 		}
 		myTransform.eulerAngles = new Vector3(0.0f , 0.0f , (direction * Mathf.Rad2Deg) + 180.0f);
 		myTransform.position    = new Vector3(centerFloat.x / gEngine.scalePoints , centerFloat.y / gEngine.scalePoints , isAir ? Z_LAYER_UNIT_AIR : Z_LAYER_UNIT);

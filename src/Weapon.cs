@@ -108,9 +108,9 @@ public class Weapon : MonoBehaviour {
 
         myTransform.position         = new Vector3( centerFloat.x / scalePoints , centerFloat.y / scalePoints , Z_LAYER_WEAPON);
 
-        Vector2 direction2           = TargetCoordinateFloat - centerFloat;
-        direction                    = GetAngel(direction2.x , direction2.y);
-        // With the +180, a target straight above gives GetAngel -pi, so the rotation is 0 degrees;
+        Vector2 toTarget             = TargetCoordinateFloat - centerFloat;
+        direction                    = GetAngle(toTarget.x , toTarget.y);
+        // With the +180, a target straight above gives GetAngle -pi, so the rotation is 0 degrees;
         // one straight to the right gives 270.
         myTransform.eulerAngles      = new Vector3( 0.0f , 0.0f , ( direction * Mathf.Rad2Deg ) + 180.0f );
 
@@ -263,8 +263,8 @@ public class Weapon : MonoBehaviour {
 		// first.
 		Velosity      = VelosityMax * Time.deltaTime * gEngine.gameSpeedFloat;
 		
-		Vector2 cTemp = TargetCoordinateFloat - centerFloat;
-		direction     = gEngine.GetAngel(cTemp.x , cTemp.y);
+		Vector2 toTarget = TargetCoordinateFloat - centerFloat;
+		direction     = gEngine.GetAngle(toTarget.x , toTarget.y);
 
         setDirectionPosition(centerFloat , TargetCoordinateFloat);
 
@@ -298,12 +298,12 @@ public class Weapon : MonoBehaviour {
 		{
 			if (checkTarget())
 			{
-				float Wh = unitEnemyTarget.width;
-				float Hh = unitEnemyTarget.height;
+				float targetWidth = unitEnemyTarget.width;
+				float targetHeight = unitEnemyTarget.height;
 				
 				// The hit radius is a third of the target's diagonal: 30 x 40 gives 50 / 3, about
 				// 16.7 points.
-				float radiusForCollision = Mathf.Sqrt((Wh * Wh)+(Hh * Hh))/3;
+				float radiusForCollision = Mathf.Sqrt((targetWidth * targetWidth)+(targetHeight * targetHeight))/3;
 				float computedDistance   = Vector2.Distance(unitEnemyTarget.centerFloat, centerFloat);
 
 				if(computedDistance <= radiusForCollision)
@@ -329,11 +329,11 @@ public class Weapon : MonoBehaviour {
 		
 		if(isRemoveWeapon)
 		{
-			int targetTempNumber = -1;
+			int directTargetNumber = -1;
 
 			if (isHoming && checkTarget())
 			{
-				targetTempNumber                   = unitEnemyTarget.unitNumber;
+				directTargetNumber                   = unitEnemyTarget.unitNumber;
 				// typeSourceUnit is set before SendMessage so the receiver sees which tower hit
 				// it.
 				unitEnemyTarget.typeSourceUnit     = typeSourceUnit;
@@ -358,22 +358,20 @@ public class Weapon : MonoBehaviour {
 					// twice.
 					if(uTemp.isAir)  continue;
 					
-					if(targetTempNumber == uTemp.unitNumber)  continue;
+					if(directTargetNumber == uTemp.unitNumber)  continue;
 					
 					if(uTemp.isRemove) continue;
                     
 					// Skips enemies whose health is already covered by pending damage.
 					if(uTemp.HealthCurrent - uTemp.weaponPowerWarning < EPSILON ) continue;
 					
-					float powerTemp    = Power, radiusTemp = FireRadius;
-					
-					if (checkR(centerFloat , uTemp.centerFloat , radiusTemp))
+					if (checkR(centerFloat , uTemp.centerFloat , FireRadius))
 					{
 						float r        = Vector2.Distance(centerFloat , uTemp.centerFloat );
-						float secondPower = powerTemp * (  PowerRadius - r ) / PowerRadius;
+						float splashPower = Power * (  PowerRadius - r ) / PowerRadius;
 					
 						uTemp.typeSourceUnit  = typeSourceUnit;
-						uTemp.SendMessage ("SubHealthUnitEnemy" , secondPower);
+						uTemp.SendMessage ("SubHealthUnitEnemy" , splashPower);
 					}		
 				}
 			}
@@ -455,7 +453,7 @@ public class Weapon : MonoBehaviour {
 	public void setBlackDestroy(int iScaleMin , int iScaleMax){
         
         // z 0 is the map layer, so the scorch mark draws behind units.
-        myTransform.position             = new Vector3(myTransform.position.x , myTransform.position.y , 0.0f);
+        myTransform.position             = new Vector3(myTransform.position.x , myTransform.position.y , Z_LAYER_MAP);
         
         // Max is exclusive: picks black1 to black3.
         int imageRandom                  = Random.Range(1 , 4);
@@ -483,13 +481,13 @@ public class Weapon : MonoBehaviour {
 
         if(particleEffect[PARTICLE_SMOKE] != null)
         {
-            Vector2 fakeVerticalSpeed    = targetPosition - centerPosition;
-            fakeVerticalSpeed.Normalize();
+            Vector2 toTarget             = targetPosition - centerPosition;
+            toTarget.Normalize();
             
             // Trail emitters are placed 30 and 50 points behind the nose. Update subtracts these
             // offsets.
-            flameThrowerPosition         = fakeVerticalSpeed * ( 30.0f / scalePoints );
-            smokeThrowerPosition         = fakeVerticalSpeed * ( 50.0f / scalePoints );
+            flameThrowerPosition         = toTarget * ( 30.0f / scalePoints );
+            smokeThrowerPosition         = toTarget * ( 50.0f / scalePoints );
         }
     }
 
@@ -499,14 +497,14 @@ public class Weapon : MonoBehaviour {
         if(!isDestroy){
 
             isDestroy                    = true;
-            Explosion.EXPLOSION_DATA explosionTemp;
+            Explosion.EXPLOSION_DATA explosionData;
 
-            explosionTemp.position       = centerFloat;
-            explosionTemp.typeOfUnit     = typeSourceUnit;
-            explosionTemp.typeOfTower    = typeSourceUnit;
+            explosionData.position       = centerFloat;
+            explosionData.typeOfUnit     = typeSourceUnit;
+            explosionData.typeOfTower    = typeSourceUnit;
         
             gEngine.explosion.
-            SendMessage("setExplosionDestroy" , explosionTemp , SendMessageOptions.DontRequireReceiver);
+            SendMessage("setExplosionDestroy" , explosionData , SendMessageOptions.DontRequireReceiver);
         
             // Zeroing the energies stops new particles from living. The old maximum is kept so
             // existing particles and the clip can finish before the object goes.
@@ -517,12 +515,12 @@ public class Weapon : MonoBehaviour {
             }
         
             // A SoundExplosion must exist on this object or a child.
-            SoundExplosion scripTemp             = gameObject.GetComponentInChildren<SoundExplosion>();
-            scripTemp.isWeapon                   = true;
+            SoundExplosion soundExplosion        = gameObject.GetComponentInChildren<SoundExplosion>();
+            soundExplosion.isWeapon              = true;
 
             if(gEngine.dataManager.isSound){
                 
-                scripTemp.SendMessage("playSoundExplosion" , typeSourceUnit);
+                soundExplosion.SendMessage("playSoundExplosion" , typeSourceUnit);
                 // The explosion counter is not capped here. OnDestroy undoes the increment.
                 gEngine.counterSoundExplosionWeapon++;
                 isPlayExplosionWeapon = true;
@@ -596,7 +594,7 @@ public class Weapon : MonoBehaviour {
         return a;
     }
 
-    public float GetAngel(float ax , float ay)
+    public float GetAngle(float ax , float ay)
         {
             ax                         = -ax;
             ay                         = -ay;

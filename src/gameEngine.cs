@@ -1876,7 +1876,7 @@ public class gameEngine : MonoBehaviour {
 	/// Returns the heading in radians for the reversed vector, shifted by -90 degrees so that 0
 	/// points along +y. Near-zero x uses ±PI/2 instead of dividing.
 	/// </summary>
-	public float GetAngel(float ax, float ay) {
+	public float GetAngle(float ax, float ay) {
 		ax = -ax;
 		ay = -ay;
 		float rad;
@@ -1943,7 +1943,7 @@ public class gameEngine : MonoBehaviour {
 				Vector2 point2 = levelData.PathMap[i, 0].PointsPath[j + 1];
 				Vector2 pos = point1 - point2;
 				pos.Normalize();
-				float angle = GetAngel(pos.x, pos.y);
+				float angle = GetAngle(pos.x, pos.y);
 				Vector3 markerPosition = new Vector3(point1.x / scalePoints, point1.y / scalePoints, Z_LAYER_UNIT);
 				bool isMarkerNear = false;
 				GameObject[] listObjectEffects = GameObject.FindGameObjectsWithTag("SpriteEffect");
