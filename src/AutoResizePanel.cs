@@ -330,13 +330,13 @@ public class AutoResizePanel : MonoBehaviour {
 		
 		// Tower labels sit slightly below their buttons (-0.95 against -0.91) and in front of them
 		// at z 0.5.
-		float okOrder = -0.95000005f;
-		setPosPanelStatic(this.label_MachineGun, order, okOrder, 0.5f);
-		setPosPanelStatic(this.label_RocketLauncher, order+2.5f, okOrder, 0.5f);
-		setPosPanelStatic(this.label_Nitrogen, order+5f, okOrder, 0.5f);
-		setPosPanelStatic(this.label_Lightning, order+7.5f, okOrder, 0.5f);
-		setPosPanelStatic(this.label_Flamethrower, order+10f, okOrder, 0.5f);
-		setPosPanelStatic(this.label_Howitzer, order+12.5f, okOrder, 0.5f);
+		float labelY = -0.95000005f;
+		setPosPanelStatic(this.label_MachineGun, order, labelY, 0.5f);
+		setPosPanelStatic(this.label_RocketLauncher, order+2.5f, labelY, 0.5f);
+		setPosPanelStatic(this.label_Nitrogen, order+5f, labelY, 0.5f);
+		setPosPanelStatic(this.label_Lightning, order+7.5f, labelY, 0.5f);
+		setPosPanelStatic(this.label_Flamethrower, order+10f, labelY, 0.5f);
+		setPosPanelStatic(this.label_Howitzer, order+12.5f, labelY, 0.5f);
 
         // Top and bottom bars use setPosPanel, which scales x by W. With x at 0 they stay centred
         // at any width.

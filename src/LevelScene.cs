@@ -48,7 +48,7 @@ public class LevelScene : MonoBehaviour {
 	
 	bool isClickIcon = false;
 	
-	Vector3 startLevelList = new Vector3(0,0,0);
+	Vector3 dragStartPosition = new Vector3(0,0,0);
 	
 	void Awake()
 	{
@@ -100,14 +100,14 @@ public class LevelScene : MonoBehaviour {
 		
 		Velosity = 0.5f;
 		
-		GameObject Obj_Easy = GameObject.Find("Easy_Button");
-		buttonSpriteEasy = Obj_Easy.GetComponent<tk2dSprite>();
+		GameObject buttonObject = GameObject.Find("Easy_Button");
+		buttonSpriteEasy = buttonObject.GetComponent<tk2dSprite>();
 		
-		Obj_Easy = GameObject.Find("Medium_Button");
-		buttonSpriteMedium = Obj_Easy.GetComponent<tk2dSprite>();
+		buttonObject = GameObject.Find("Medium_Button");
+		buttonSpriteMedium = buttonObject.GetComponent<tk2dSprite>();
 		
-		Obj_Easy = GameObject.Find("Hard_Button");
-		buttonSpriteHard = Obj_Easy.GetComponent<tk2dSprite>();
+		buttonObject = GameObject.Find("Hard_Button");
+		buttonSpriteHard = buttonObject.GetComponent<tk2dSprite>();
 
 		//award for easy---------------
 		levelsAwardEasy = new GameObject[MAX_COUNT_LEVELS];
@@ -363,14 +363,14 @@ public class LevelScene : MonoBehaviour {
 			ButtonClick_Medium();
 		}
 	
-		startLevelList = new Vector3(0,0,0);
+		dragStartPosition = new Vector3(0,0,0);
 		// Places the list so the current level is centred: level 1 gives x = 0, level 5 gives x =
 		// -72, level 21 gives x = -360, inside the -370 limit that the drag code keeps.
 		myTransform.localPosition = new Vector3(-((dataManager.currentlevel - 1)*18), 0, myTransform.localPosition.z);
 
 		// Continue is offered only when a save state exists, and it is checked again after every
 		// snap and every difficulty change.
-		setPlayButton(dataManager.checkSaveStateData());
+		setContinueButton(dataManager.checkSaveStateData());
 	}
 
 	
@@ -378,11 +378,11 @@ public class LevelScene : MonoBehaviour {
 	/// When there is no save, the button is disabled but stays visible with the greyed sprite. When
 	/// there is a save, it is also activated.
 	/// </summary>
-	private void setPlayButton(bool isContinute)
+	private void setContinueButton(bool hasSaveState)
 	{
 		if (ContinueButton != null && ContinueButtonSprite != null)
 		{
-			if (!isContinute)
+			if (!hasSaveState)
 			{
 				ContinueButton.enabled = false;
 				ContinueButtonSprite.spriteId = ContinueButtonSprite.GetSpriteIdByName("continue_but_disable");
@@ -405,28 +405,28 @@ public class LevelScene : MonoBehaviour {
 			this.ButtonClick_ExitGame();
 		}
 		
-		bool isFourColour = false;
+		bool isFourFingerTap = false;
 		if (Input.touchCount == 4)
 		{
 			if(Input.GetTouch(0).phase == TouchPhase.Began)
 			{
-				isFourColour = true; 
+				isFourFingerTap = true; 
 			}
 			if(Input.GetTouch(1).phase == TouchPhase.Began)
 			{
-				isFourColour = true; 	
+				isFourFingerTap = true; 	
 			}
 			if(Input.GetTouch(2).phase == TouchPhase.Began)
 			{
-				isFourColour = true; 	
+				isFourFingerTap = true; 	
 			}
 			if(Input.GetTouch(3).phase == TouchPhase.Began)
 			{
-				isFourColour = true; 	
+				isFourFingerTap = true; 	
 			}
 			// A four-finger tap unlocks the centred level, but only outside the demo edition and
 			// only when that level is still locked.
-			if (isFourColour && !dataManager.IS_DEMO_APP && dataManager.levelState[dataManager.currentlevel - 1] == 0)
+			if (isFourFingerTap && !dataManager.IS_DEMO_APP && dataManager.levelState[dataManager.currentlevel - 1] == 0)
 			{
 				dataManager.levelState[dataManager.currentlevel - 1] = 1;
 				levelsIconSprite[dataManager.currentlevel - 1].spriteId = levelsIconSprite[dataManager.currentlevel - 1].GetSpriteIdByName("map_border");
@@ -442,14 +442,14 @@ public class LevelScene : MonoBehaviour {
 			// Drag speed is scaled against an 800-pixel-wide screen and capped at 1. For example,
 			// a 1600 px screen gives 0.5 and a 480 px screen gives 1. A zero width divides to
 			// Infinity, which also falls back to 1.
-			float orthoSizeSource = 800;
-			float orthoSize = orthoSizeSource / Screen.width;
-			if (float.IsNaN(orthoSize) || float.IsInfinity(orthoSize) == true)
+			float referenceWidth = 800;
+			float dragScale = referenceWidth / Screen.width;
+			if (float.IsNaN(dragScale) || float.IsInfinity(dragScale) == true)
 			{
-				orthoSize = 1;
+				dragScale = 1;
 			}
 			
-			if (orthoSize > 1) orthoSize = 1;
+			if (dragScale > 1) dragScale = 1;
 			
 			// The hit test runs only on the first frame of a press, and it also saves where the
 			// list started. Drags that begin outside every level icon return early, so the
@@ -465,7 +465,7 @@ public class LevelScene : MonoBehaviour {
 							if (isClickIcon ) break;
 						}
 				
-				startLevelList = myTransform.localPosition;
+				dragStartPosition = myTransform.localPosition;
 			}
 			
 			// Until the press ends, input that did not start on an icon is ignored.
@@ -478,14 +478,13 @@ public class LevelScene : MonoBehaviour {
 					if (Input.GetTouch(0).phase == TouchPhase.Moved)
 					{
 						Vector2 TouchDelta = FixTouchDelta(Input.GetTouch(0));
-						newPos = new Vector3(TouchDelta.x, TouchDelta.y, 0)*speedTouche * orthoSize;
+						newPos = new Vector3(TouchDelta.x, TouchDelta.y, 0)*speedTouche * dragScale;
 					}
 				}								
 			}
 			else if (Input.touchCount == 0)
 			{
-				Vector3 mouseVal = new Vector3(Input.GetAxis("Mouse X"), Input.GetAxis("Mouse Y") , 0);
-				newPos = mouseVal * speedMouse * orthoSize;	
+				newPos = new Vector3(Input.GetAxis("Mouse X"), Input.GetAxis("Mouse Y") , 0) * speedMouse * dragScale;	
 			}
 			
 			//if new value > minmax
@@ -504,10 +503,9 @@ public class LevelScene : MonoBehaviour {
 			// started, so a short flick still moves toward the next icon.
 			if (Input.GetMouseButtonUp(0) || newPos.x == 0)
 			{
-				float delt = (myTransform.localPosition.x - startLevelList.x);
+				float delt = (myTransform.localPosition.x - dragStartPosition.x);
 				
-				float velObj = Mathf.Abs(newPos.x);
-				if (velObj < Velosity)
+				if (Mathf.Abs(newPos.x) < Velosity)
 				{
 					if (delt < 0) 
 					{
@@ -565,7 +563,7 @@ public class LevelScene : MonoBehaviour {
 					{
 						myTransform.localPosition = new Vector3(-trueX,0, myTransform.localPosition.z);
 						isMoved = false;
-						setPlayButton(dataManager.checkSaveStateData());
+						setContinueButton(dataManager.checkSaveStateData());
 					}
 					else if (myTransform.localPosition.x + newPos.x <= -minX_VALUE)
 					{
@@ -701,7 +699,7 @@ public class LevelScene : MonoBehaviour {
 		buttonSpriteMedium.spriteId = buttonSpriteMedium.GetSpriteIdByName("medium_but");
 		buttonSpriteHard.spriteId = buttonSpriteHard.GetSpriteIdByName("hard_but");
 
-		setPlayButton(dataManager.checkSaveStateData());			
+		setContinueButton(dataManager.checkSaveStateData());			
 	}
 	
 	private void ButtonClick_Medium()
@@ -712,7 +710,7 @@ public class LevelScene : MonoBehaviour {
 		buttonSpriteMedium.spriteId = buttonSpriteMedium.GetSpriteIdByName("medium_but_press");
 		buttonSpriteHard.spriteId = buttonSpriteHard.GetSpriteIdByName("hard_but");	
 
-		setPlayButton(dataManager.checkSaveStateData());
+		setContinueButton(dataManager.checkSaveStateData());
 	}
 	
 	private void ButtonClick_Hard()
@@ -723,7 +721,7 @@ public class LevelScene : MonoBehaviour {
 		buttonSpriteMedium.spriteId = buttonSpriteMedium.GetSpriteIdByName("medium_but");
 		buttonSpriteHard.spriteId = buttonSpriteHard.GetSpriteIdByName("hard_but_press");	
 
-		setPlayButton(dataManager.checkSaveStateData());
+		setContinueButton(dataManager.checkSaveStateData());
 	}
 	
 	/// <summary>

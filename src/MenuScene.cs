@@ -22,7 +22,7 @@ public class MenuScene : MonoBehaviour {
 	/// panel leaves, then shrinks while the second arrives. From 0.15 it takes about 50 frames to
 	/// cover 20 units, ending near 0.65.
 	/// </summary>
-	private const float MaxVelosity = 0.15f;
+	private const float StartVelosity = 0.15f;
 	
 	public GameObject FadeCameraPrefab;
 	public GameObject DataManagerPrefab;
@@ -49,7 +49,7 @@ public class MenuScene : MonoBehaviour {
     public GameObject GPSObject;
     private AudioSource[] audioSourceArray;
 
-    private float angleI = 360;
+    private float ringAngle = 360;
     private float Acceleration = 0.01f;
 
     public GameObject ButtonExitObject;
@@ -77,7 +77,7 @@ public class MenuScene : MonoBehaviour {
 	{
         StatusButton = DEFAULT_STATUS;
         currStatusButton = DEFAULT_STATUS;
-        Velosity = MaxVelosity;
+        Velosity = StartVelosity;
         Velosity = 0.5f;
         spriteRing = GameObject.Find("Ring").GetComponent<tk2dSprite>();
         optionsMenu = GameObject.Find("OptionsMenu");
@@ -248,12 +248,12 @@ public class MenuScene : MonoBehaviour {
         bg.scale = new Vector3(xCameraSize / 1.5f, cameraSize, Camera.main.orthographicSize);
 
         // Half a degree per frame. At the 60 fps target a full turn takes 720 frames, or 12 s.
-        angleI -= 0.5f;
+        ringAngle -= 0.5f;
 
-        if (angleI <= 0) {
-            angleI = 360;
+        if (ringAngle <= 0) {
+            ringAngle = 360;
         }
-        spriteRing.transform.eulerAngles = new Vector3(0, 0, angleI);
+        spriteRing.transform.eulerAngles = new Vector3(0, 0, ringAngle);
 
         switch (StatusButton) {
 
@@ -367,23 +367,23 @@ public class MenuScene : MonoBehaviour {
     /// </summary>
     private void ButtonClick_Music(GameObject spriteObject)
     {
-        tk2dButton buttonSound = spriteObject.GetComponent<tk2dButton>();
+        tk2dButton buttonMusic = spriteObject.GetComponent<tk2dButton>();
         if (dataManager.isMusic == true)
         {
-            buttonSound.buttonDownSprite = "music_off_but_press";
-            buttonSound.buttonUpSprite = "music_off_but";
-            buttonSound.buttonPressedSprite = "music_off_but";
-            buttonSound.Commit();
+            buttonMusic.buttonDownSprite = "music_off_but_press";
+            buttonMusic.buttonUpSprite = "music_off_but";
+            buttonMusic.buttonPressedSprite = "music_off_but";
+            buttonMusic.Commit();
             dataManager.isMusic = false;
             audioSourceArray[1].Stop();
 
         }
         else
         {
-            buttonSound.buttonDownSprite = "music_on_but_press";
-            buttonSound.buttonUpSprite = "music_on_but";
-            buttonSound.buttonPressedSprite = "music_on_but";
-            buttonSound.Commit();
+            buttonMusic.buttonDownSprite = "music_on_but_press";
+            buttonMusic.buttonUpSprite = "music_on_but";
+            buttonMusic.buttonPressedSprite = "music_on_but";
+            buttonMusic.Commit();
             dataManager.isMusic = true;
             audioSourceArray[1].Play();
         }
@@ -440,7 +440,7 @@ public class MenuScene : MonoBehaviour {
 
     private void ButtonClick_Cloud()
     {
-        Velosity = MaxVelosity;
+        Velosity = StartVelosity;
         StatusButton = CLOUD_BUTTON;
         currStatusButton = CLOUD_BUTTON;
     }
@@ -448,14 +448,14 @@ public class MenuScene : MonoBehaviour {
     private void ButtonClick_Cloud_Back()
     {
         if (StatusButton != DEFAULT_STATUS) return;
-        Velosity = MaxVelosity;
+        Velosity = StartVelosity;
         StatusButton = BACK_CLOUD_BUTTON;
         currStatusButton = BACK_CLOUD_BUTTON;
     }
 
     private void ButtonClick_Options()
     {
-        Velosity = MaxVelosity;
+        Velosity = StartVelosity;
         StatusButton = OPTIONS_BUTTON;
         currStatusButton = OPTIONS_BUTTON;
     }
@@ -463,7 +463,7 @@ public class MenuScene : MonoBehaviour {
     private void ButtonClick_Back()
     {
         if (StatusButton != DEFAULT_STATUS) return;
-        Velosity = MaxVelosity;
+        Velosity = StartVelosity;
         StatusButton = BACK_BUTTON;
         currStatusButton = BACK_BUTTON;
     }
@@ -487,16 +487,16 @@ public class MenuScene : MonoBehaviour {
 
     private void ButtonClick_About()
     {
-        GameObject sprite = GameObject.FindGameObjectWithTag("About");
+        GameObject aboutPanel = GameObject.FindGameObjectWithTag("About");
         // z alternates between exactly -1 and 1, so the exact comparison holds. Any other starting
         // z becomes -1 on the first click.
-        if (sprite.transform.position.z == -1)
+        if (aboutPanel.transform.position.z == -1)
         {
-            sprite.transform.position = new Vector3(sprite.transform.position.x, sprite.transform.position.y, 1);
+            aboutPanel.transform.position = new Vector3(aboutPanel.transform.position.x, aboutPanel.transform.position.y, 1);
         }
         else
         {
-            sprite.transform.position = new Vector3(sprite.transform.position.x, sprite.transform.position.y, -1);
+            aboutPanel.transform.position = new Vector3(aboutPanel.transform.position.x, aboutPanel.transform.position.y, -1);
         }
     }
 
@@ -506,7 +506,7 @@ public class MenuScene : MonoBehaviour {
     /// </summary>
     private void ButtonClick_StartGame()
     {
-        Velosity = MaxVelosity;
+        Velosity = StartVelosity;
         StatusButton = START_GAME_BUTTON;
     }
 

@@ -49,7 +49,6 @@ public class MoveCamera : MonoBehaviour {
 		if (Input.GetMouseButton(0))
 		{
 			Vector3 newMousePos = Input.mousePosition;
-			newMousePos = new Vector3(newMousePos.x, newMousePos.y, newMousePos.z);
 			// The first held step only records the pointer, so a stale mousePos cannot cause a
 			// jump.
 			if (firstTap == false) {
