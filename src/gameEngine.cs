@@ -326,7 +326,7 @@ public class gameEngine : MonoBehaviour {
 		voiceFx = audioSources[1];
 		musicFx = audioSources[2];
 		towerFx = audioSources[3];
-		arrShakePoints = new Vector3[UNIT_TYPE_21];
+		arrShakePoints = new Vector3[COUNT_POINTS_FOR_SNAKE];
 
 		mapGridObject = GameObject.FindGameObjectWithTag("MapGrid");
 		if(mapGridObject != null) {
@@ -520,10 +520,9 @@ public class gameEngine : MonoBehaviour {
 		CountWaves = levelData.countWaves;
 		isEndLevel = false;
 		gameCounter = 0;
-		statusButtonWave = 0;
+		statusButtonWave = STATUS_BUTTON_WAVE_IS_NONE;
 		scores = 0;
 		gameGlobalTime = 0;
-		statusButtonWave = 0;
 		secTimeOut = 0;
 		countRemoveBoss = 0;
 		countLifeAirUnits = 0;
@@ -2027,9 +2026,7 @@ public class gameEngine : MonoBehaviour {
 	void gameStartNextLevel() {
 		isEndLevel = true;
 		float healthLeftRatio = (float)HealthCurrent / HealthFull;
-		float goldTime = 5.0f;
-		float koefGold = 5.0f * (1 - healthLeftRatio);
-		goldTime = goldTime + koefGold;
+		float goldTime = 5.0f + 5.0f * (1 - healthLeftRatio);
 
 		float totalGlobalTime = levelData.gameGlobalTimeMax;
 		totalGlobalTime = totalGlobalTime * 2;
@@ -2280,8 +2277,7 @@ public class gameEngine : MonoBehaviour {
 		bool wasPaused = isPause;
 		isPause = true;
 		string strKeyPrefix = dataManager.GenerateKeySave();
-		string playerData = PlayerDataToString();
-		PlayerPrefs.SetString (strKeyPrefix + STR_PLAYER_DATA, playerData);
+		PlayerPrefs.SetString (strKeyPrefix + STR_PLAYER_DATA, PlayerDataToString());
 
 		// The count key read and deleted here is the ground-unit count key, but it numbers every
 		// object tagged UnitEnemy, air units included.
