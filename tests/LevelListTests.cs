@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The level list (jobs L1 to L7), progress kept across a restart, and the demo edition.</summary>
+/// <summary>The level list, progress kept across a restart, and the demo edition.</summary>
 public class LevelListTests {
 	static bool Shown(Play play, string button) => play.Do("show").Contains("button " + button + " ");
 	static float ListX => Play.Find("List").transform.localPosition.x;
@@ -25,7 +25,7 @@ public class LevelListTests {
 	}
 
 	[Fact]
-	public void L1_IconsShowLockedOpenAndAwards() {
+	public void IconsShowLockedOpenAndAwards() {
 		using var play = new Play();
 		play.Do("frames 1");
 		DataManager d = Play.Data;
@@ -55,7 +55,7 @@ public class LevelListTests {
 	[InlineData(3, 712, 461, -23.5f, 2)]
 	[InlineData(21, 312, 461, -360f, 21)]
 	[InlineData(1, 312, 96, 0f, 1)]
-	public void L2_DragScrollsAndSettlesOnALevel(int start, int toX, int y, float held, int level) {
+	public void DragScrollsAndSettlesOnALevel(int start, int toX, int y, float held, int level) {
 		using var play = new Play();
 		List(play, start);
 		Assert.Equal(-(start - 1) * 18f, ListX);
@@ -67,7 +67,7 @@ public class LevelListTests {
 	}
 
 	[Fact]
-	public void L3_DifficultyButtonsAndContinueWhereSaved() {
+	public void DifficultyButtonsAndContinueWhereSaved() {
 		using var play = new Play();
 		SaveGame(play, "Medium_Button");
 		Assert.Equal("medium_but_press", Play.Sprite("Medium_Button"));
@@ -86,7 +86,7 @@ public class LevelListTests {
 	}
 
 	[Fact]
-	public void L4_PlayStartsTheLevelAfresh() {
+	public void PlayStartsTheLevelAfresh() {
 		using var play = new Play();
 		SaveGame(play, "Easy_Button");
 		play.Do("press Continue_Button");
@@ -107,7 +107,7 @@ public class LevelListTests {
 	}
 
 	[Fact]
-	public void L5_ContinueResumesTheSavedGame() {
+	public void ContinueResumesTheSavedGame() {
 		using var play = new Play();
 		SaveGame(play, "Easy_Button", "down 58 35", "move 230 420", "up", "frames 10");
 		play.Do("press Continue_Button");
@@ -117,7 +117,7 @@ public class LevelListTests {
 	}
 
 	[Fact]
-	public void L6_LeaderboardAndAchievementsWhenSignedIn() {
+	public void LeaderboardAndAchievementsWhenSignedIn() {
 		using var play = new Play();
 		List(play);
 		Assert.False(Shown(play, "LeaderBoard_Button"));
@@ -133,7 +133,7 @@ public class LevelListTests {
 	}
 
 	[Fact]
-	public void L7_EscapeGoesBackToTheMenu() {
+	public void EscapeGoesBackToTheMenu() {
 		using var play = new Play();
 		List(play);
 		play.Do("key Escape");

@@ -49,10 +49,10 @@ static class Lv {
 		string.Join(" ", seen.Values.GroupBy(s => s.path).OrderBy(g => g.Key).Select(g => g.Key + ":" + string.Join(",", g.Select(s => s.type))));
 }
 
-/// <summary>A level (jobs G1 to G3), the wave flow, levels 2 and 3, and a restart.</summary>
+/// <summary>A level, the wave flow, levels 2 and 3, and a restart.</summary>
 public class LevelTests {
 	[Fact]
-	public void G1_LevelStartsWithHudLabelsTowerButtonsAndPathMarkers() {
+	public void LevelStartsWithHudLabelsTowerButtonsAndPathMarkers() {
 		using var play = new Play();
 		play.EnterLevel();
 		string show = play.Do("show");
@@ -78,7 +78,7 @@ public class LevelTests {
 	}
 
 	[Fact]
-	public void G2_WaveButtonStartsWavesOnTheirPathsAnnouncesAirRaidAndShowsTheCursor() {
+	public void WaveButtonStartsWavesOnTheirPathsAnnouncesAirRaidAndShowsTheCursor() {
 		using var play = new Play();
 		play.EnterLevel();
 		play.Do("frames 30");
@@ -108,7 +108,7 @@ public class LevelTests {
 	}
 
 	[Fact]
-	public void G3_UnitsWalkTheirRoutesAndThoseThatGetThroughCostHealthUntilTheGameIsOver() {
+	public void UnitsWalkTheirRoutesAndThoseThatGetThroughCostHealthUntilTheGameIsOver() {
 		using var play = new Play();
 		play.EnterLevel();
 		play.Do("press Button_Wave");

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The main menu (jobs M1 to M8) and the settings kept across a restart.</summary>
+/// <summary>The main menu and the settings kept across a restart.</summary>
 public class MenuTests {
 	static bool Shown(Play play, string button) => play.Do("show").Contains("button " + button + " ");
 	static AudioSource Music => Camera.main.GetComponents<AudioSource>()[1];
@@ -16,7 +16,7 @@ public class MenuTests {
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void M1_MenuOpensWithSavedSettings(bool flipped) {
+	public void MenuOpensWithSavedSettings(bool flipped) {
 		using var play = new Play();
 		if (flipped) {
 			foreach (string k in new[] { "isMusic", "isSound" }) PlayerPrefs.SetInt(k, 0);
@@ -38,7 +38,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void M2_StartSlidesAwayAndFadesIntoLevelList() {
+	public void StartSlidesAwayAndFadesIntoLevelList() {
 		using var play = new Play();
 		play.Do("press Start_Button", "frames 30");
 		Assert.True(Y("MenuScene") < -2);
@@ -48,7 +48,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void M3_OptionsOpenAndCloseAndEscapeAtTopQuits() {
+	public void OptionsOpenAndCloseAndEscapeAtTopQuits() {
 		using var play = new Play();
 		Options(play);
 		Assert.False(Shown(play, "Start_Button"));
@@ -70,7 +70,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void M4_MusicAndSoundSwitchesKeptAfterRestart() {
+	public void MusicAndSoundSwitchesKeptAfterRestart() {
 		using var play = new Play();
 		Options(play);
 		Assert.True(Music.isPlaying);
@@ -91,7 +91,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void M5_GamesServiceSwitchSignsInAndOut() {
+	public void GamesServiceSwitchSignsInAndOut() {
 		using var play = new Play();
 		Options(play);
 		play.Do("press GPS_Button");
@@ -103,7 +103,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void M6_CloudPanelSavesAndLoadsProgress() {
+	public void CloudPanelSavesAndLoadsProgress() {
 		using var play = new Play();
 		play.Do("frames 1", "press ButtonCloud", "frames 120");
 		Assert.False(Shown(play, "Start_Button"));
@@ -124,7 +124,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void M7_LinksOpenStorePagesSiteAndAbout() {
+	public void LinksOpenStorePagesSiteAndAbout() {
 		using var play = new Play();
 		play.Do("frames 1", "press Buy_Button", "press DZ2_Button");
 		string printed = play.Printed.ToString();
@@ -143,7 +143,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void M8_CheatsSwitchFlipsAdsAndKeepsIt() {
+	public void CheatsSwitchFlipsAdsAndKeepsIt() {
 		using var play = new Play();
 		Options(play);
 		play.Do("press Cheats_Button");

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The parts the scenes use (jobs P1 to P5), where the host's scenes place them.</summary>
+/// <summary>The parts the scenes use, where the host's scenes place them.</summary>
 public class PartsTests {
 	static float Alpha(GameObject fade) => fade.GetComponentInChildren<Renderer>().material.GetColor("_Color").a;
 
@@ -15,7 +15,7 @@ public class PartsTests {
 	}
 
 	[Fact]
-	public void P1_AudioManagerPlaysAtAnEmitterOrAPointAndCleansUp() {
+	public void AudioManagerPlaysAtAnEmitterOrAPointAndCleansUp() {
 		using var play = new Play();
 		play.EnterLevel();
 		AudioManager audio = Play.Engine.GetComponent<AudioManager>();
@@ -43,7 +43,7 @@ public class PartsTests {
 	}
 
 	[Fact]
-	public void P2_FadeCameraFadesInAndFadeCameraLoadSceneFadesOutThenLoads() {
+	public void FadeCameraFadesInAndFadeCameraLoadSceneFadesOutThenLoads() {
 		using var play = new Play();
 		GameObject fadeIn = Play.Find("FadeCamera");
 		Assert.Equal(1f, Alpha(fadeIn));
@@ -65,7 +65,7 @@ public class PartsTests {
 	}
 
 	[Fact]
-	public void P3_FramesPerSecondShowsTheFrameRate() {
+	public void FramesPerSecondShowsTheFrameRate() {
 		using var play = new Play();
 		play.EnterLevel();
 		play.Do("frames 31");
@@ -73,7 +73,7 @@ public class PartsTests {
 	}
 
 	[Fact]
-	public void P4_AHitUnitShowsItsHealthOnBothBars() {
+	public void AHitUnitShowsItsHealthOnBothBars() {
 		using var play = new Play();
 		Fight(play);
 		UnitEnemy hit = null;
@@ -89,7 +89,7 @@ public class PartsTests {
 	}
 
 	[Fact]
-	public void P5_EffectSwitchesOffMapDragsCameraSizesAndPanelReadsTheScreen() {
+	public void EffectSwitchesOffMapDragsCameraSizesAndPanelReadsTheScreen() {
 		using var play = new Play();
 		Fight(play);
 		GameObject effect = GameObject.FindGameObjectWithTag("Tower").transform.GetChild(3).gameObject;

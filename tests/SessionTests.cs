@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>A level's session: the options panel, speed and pause, saving and continuing, rewarded videos,
-/// the level's end and the analytics events (jobs G7 to G12), then the saved game's rules.</summary>
+/// the level's end and the analytics events, then the saved game's rules.</summary>
 public class SessionTests {
 	static bool Shown(Play play, string button) => play.Do("show").Contains("button " + button + " enabled");
 
@@ -20,7 +20,7 @@ public class SessionTests {
 	}
 
 	[Fact]
-	public void G7_OptionsPanelResumesRestartsSwitchesSoundAndExits() {
+	public void OptionsPanelResumesRestartsSwitchesSoundAndExits() {
 		using var play = new Play();
 		play.EnterLevel();
 		play.Build(0, 230, 420);
@@ -45,7 +45,7 @@ public class SessionTests {
 	}
 
 	[Fact]
-	public void G8_SpeedDoublesTheUnitsPaceAndPauseStopsThem() {
+	public void SpeedDoublesTheUnitsPaceAndPauseStopsThem() {
 		using var play = new Play();
 		play.EnterLevel();
 		play.Do("press Button_Wave", "frames 240");
@@ -65,7 +65,7 @@ public class SessionTests {
 	}
 
 	[Fact]
-	public void G9_ExitAndSaveKeepsTheLevelAndContinueRestoresItPaused() {
+	public void ExitAndSaveKeepsTheLevelAndContinueRestoresItPaused() {
 		using var play = new Play();
 		play.EnterLevel();
 		play.Build(0, 230, 420);
@@ -93,7 +93,7 @@ public class SessionTests {
 	}
 
 	[Fact]
-	public void G10_RewardedVideosGiveMoneyAndHealthWhenAdsAreOn() {
+	public void RewardedVideosGiveMoneyAndHealthWhenAdsAreOn() {
 		using var play = new Play();
 		play.Do("press Options_Button", "frames 60", "press Cheats_Button", "press Back_Button", "frames 60");
 		play.EnterLevel();
@@ -113,7 +113,7 @@ public class SessionTests {
 		new[] { 1, 760, 300 }, new[] { 0, 584, 220 }, new[] { 0, 420, 240 }, new[] { 1, 450, 640 }, new[] { 1, 300, 240 } };
 
 	[Fact]
-	public void G11_TheLastWaveBeatenScoresSubmitsUnlocksOpensTheNextLevelAndSaves() {
+	public void TheLastWaveBeatenScoresSubmitsUnlocksOpensTheNextLevelAndSaves() {
 		using var play = new Play();
 		play.Do("press Options_Button", "frames 60", "press GPS_Button", "press Back_Button", "frames 60");
 		play.EnterLevel();
@@ -138,7 +138,7 @@ public class SessionTests {
 	}
 
 	[Fact]
-	public void G12_AnalyticsEventsAreSent() {
+	public void AnalyticsEventsAreSent() {
 		using var play = new Play();
 		play.Do("frames 620", "press Buy_Button");
 		play.EnterLevel();

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Towers (jobs G4 to G6): building and its rules, fighting, the tower panel and its money.</summary>
+/// <summary>Towers: building and its rules, fighting, the tower panel and its money.</summary>
 public class TowerTests {
 	static string Label(Tower t) => t.labelUpgradeStatus.text;
 	static SpriteEffect[] Effects => Lv.All<SpriteEffect>("SpriteEffect");
@@ -17,7 +17,7 @@ public class TowerTests {
 	}
 
 	[Fact]
-	public void G4_DragFromATowerButtonBuildsAPaidTowerAndShowsItsConstruction() {
+	public void DragFromATowerButtonBuildsAPaidTowerAndShowsItsConstruction() {
 		using var play = new Play();
 		play.EnterLevel();
 		play.Do("down 58 35", "move 200 400", "move 230 420");
@@ -85,7 +85,7 @@ public class TowerTests {
 	}
 
 	[Fact]
-	public void G5_TowersFireRocketsFlyAndKillsPayMoneyAndScoreWithAnExplosion() {
+	public void TowersFireRocketsFlyAndKillsPayMoneyAndScoreWithAnExplosion() {
 		using var play = new Play();
 		play.EnterLevel();
 		play.Build(1, 140, 640);
@@ -219,7 +219,7 @@ public class TowerTests {
 	}
 
 	[Fact]
-	public void G6_ATappedTowerShowsItsPanelToUpgradeSellActivateAndPickTargets() {
+	public void ATappedTowerShowsItsPanelToUpgradeSellActivateAndPickTargets() {
 		using var play = new Play();
 		play.EnterLevel();
 		Tower t = Gun(play);
