@@ -69,16 +69,16 @@ public class LevelScene : MonoBehaviour {
 		
 		// Reuses a DataManager that is already tagged in the scene and creates one from the prefab
 		// only if none is found, so there is one per scene load.
-		GameObject _mainDM = GameObject.FindGameObjectWithTag("DataManager");
+		GameObject objDataManager = GameObject.FindGameObjectWithTag("DataManager");
 		
-		if (_mainDM == null)
+		if (objDataManager == null)
 		{			   
-			_mainDM = Instantiate(DataManagerPrefab,new Vector3(0,0,0),Quaternion.identity) as GameObject;
+			objDataManager = Instantiate(DataManagerPrefab,new Vector3(0,0,0),Quaternion.identity) as GameObject;
 		}
 
-		if (_mainDM != null)
+		if (objDataManager != null)
 		{
-			dataManager = _mainDM.GetComponent<DataManager>();
+			dataManager = objDataManager.GetComponent<DataManager>();
 		}
 		else
 		{

@@ -58,8 +58,8 @@ public class Weapon : MonoBehaviour {
     public Tower tower;
 	public UnitEnemy unitEnemyTarget;
     ParticleEmitter[] particleEffect            = null;
-    Vector3 flameThrowerPosition;
-    Vector3 smokeThrowerPosition;
+    Vector3 flameTrailOffset;
+    Vector3 smokeTrailOffset;
 
     public AudioClip Rocket_launch_01;
     public AudioClip Rocket_launch_02;
@@ -114,8 +114,8 @@ public class Weapon : MonoBehaviour {
         // one straight to the right gives 270.
         myTransform.eulerAngles      = new Vector3( 0.0f , 0.0f , ( direction * Mathf.Rad2Deg ) + 180.0f );
 
-        flameThrowerPosition         = new Vector3(0.0f , 0.0f , 0.0f);
-        smokeThrowerPosition         = new Vector3(0.0f , 0.0f , 0.0f);
+        flameTrailOffset             = new Vector3(0.0f , 0.0f , 0.0f);
+        smokeTrailOffset             = new Vector3(0.0f , 0.0f , 0.0f);
         particleEffect               = GetComponentsInChildren<ParticleEmitter>();
         sndFX                        = GetComponent<AudioSource>();
         int randomTemp;
@@ -419,10 +419,10 @@ public class Weapon : MonoBehaviour {
  			myTransform.position    = new Vector3( centerFloat.x / scalePoints , centerFloat.y / scalePoints ,Z_LAYER_WEAPON);
 
             if(particleEffect[PARTICLE_SMOKE] != null)
-            particleEffect[PARTICLE_SMOKE].transform.position = new Vector3( myTransform.position.x - smokeThrowerPosition.x , myTransform.position.y - smokeThrowerPosition.y,myTransform.position.z );
+            particleEffect[PARTICLE_SMOKE].transform.position = new Vector3( myTransform.position.x - smokeTrailOffset.x , myTransform.position.y - smokeTrailOffset.y,myTransform.position.z );
 
             if(particleEffect[PARTICLE_FLAME] != null)
-            particleEffect[PARTICLE_FLAME].transform.position = new Vector3( myTransform.position.x - flameThrowerPosition.x , myTransform.position.y - flameThrowerPosition.y,myTransform.position.z );
+            particleEffect[PARTICLE_FLAME].transform.position = new Vector3( myTransform.position.x - flameTrailOffset.x , myTransform.position.y - flameTrailOffset.y,myTransform.position.z );
 		}
 		else
 		{
@@ -486,8 +486,8 @@ public class Weapon : MonoBehaviour {
             
             // Trail emitters are placed 30 and 50 points behind the nose. Update subtracts these
             // offsets.
-            flameThrowerPosition         = toTarget * ( 30.0f / scalePoints );
-            smokeThrowerPosition         = toTarget * ( 50.0f / scalePoints );
+            flameTrailOffset             = toTarget * ( 30.0f / scalePoints );
+            smokeTrailOffset             = toTarget * ( 50.0f / scalePoints );
         }
     }
 
