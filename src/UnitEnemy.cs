@@ -206,11 +206,11 @@ public class UnitEnemy : MonoBehaviour {
 		}
 		isRemove = true;
 
-		Explosion.EXPLOSION_DATA explosionTemp;
-		explosionTemp.position    = centerFloat;
-		explosionTemp.typeOfUnit  = UnitType;
-		explosionTemp.typeOfTower = typeSourceUnit;
-		gEngine.explosion.setExplosionDestroy(explosionTemp);
+		Explosion.EXPLOSION_DATA explosionData;
+		explosionData.position    = centerFloat;
+		explosionData.typeOfUnit  = UnitType;
+		explosionData.typeOfTower = typeSourceUnit;
+		gEngine.explosion.setExplosionDestroy(explosionData);
 
 		gEngine.SendMessage("AddMoneyCount" , money);
 		gEngine.scores += score;
